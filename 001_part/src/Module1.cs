@@ -1,0 +1,1303 @@
+using System.Windows.Forms;
+
+internal partial class Module1
+{
+    /// <summary>
+    /// Writes one 4-byte entry into the mapping table, which starts at offset 76. Byte 0 is the bit
+    /// size, byte 1 the subindex, bytes 2-3 the index. The slot is the sum of the ushort counts of
+    /// all earlier PDOs (read from offset 44) plus u8TblIdx. Example: counts 3 and 2, u8PdoIdx 2,
+    /// u8TblIdx 1 give slot 6, bytes 100-103.
+    /// </summary>
+    internal static unsafe int azg(CZentaNexDlg* a, pdo_config_t* pConfig, byte u8PdoIdx, byte u8TblIdx, ushort u16Idx, byte u8SubIdx, byte u8BitSize)
+    {
+        int item;
+        pdo_config_t* ptr;
+        int startIndex;
+        int totalChildItems = 0;
+
+        startIndex = 0;
+
+        int u8PdoIdxValue = u8PdoIdx;
+
+        // With u8PdoIdx 0 no counts are read and the slot is u8TblIdx.
+        if (0 < u8PdoIdxValue)
+        {
+            ptr = (pdo_config_t*)((byte*)pConfig + 44);
+            do
+            {
+                ushort num = *(ushort*)ptr;
+                // A zero count for any earlier PDO returns -1 with nothing written.
+                if (num == 0)
+                {
+                    return -1;
+                }
+
+                totalChildItems = num + totalChildItems;
+                startIndex = startIndex + 1;
+                ptr = (pdo_config_t*)((byte*)ptr + 2);
+            }
+            while (startIndex < u8PdoIdxValue);
+        }
+
+        item = totalChildItems + u8TblIdx;
+        *(ushort*)((byte*)pConfig + item * 4 + 78) = u16Idx;
+        *(byte*)((byte*)pConfig + item * 4 + 77) = u8SubIdx;
+        *(byte*)((byte*)pConfig + item * 4 + 76) = u8BitSize;
+
+        return 1;
+    }
+
+    internal static unsafe void azh(CZentaNexDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+
+        if (*(int*)((byte*)a + 150576) != 0)
+        {
+            bka((CWnd*)((byte*)a + 150984), 1);
+        }
+        else
+        {
+            bka((CWnd*)((byte*)a + 150984), 1);
+        }
+    }
+
+    internal static unsafe void azo(CZentaNexDlg* a, CCmdUI* pCmdUI)
+    {
+    }
+
+    internal static unsafe void azq(CZentaNexDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+
+        // BM_GETCHECK returns 0, 1 or 2, and that value is passed on unchanged as the pin setting.
+        int currentSel = SendMessageW(*(int*)((byte*)a + 151016), 240u, 0u, 0);
+
+        AX9_SetConfigPin((uint)currentSel);
+    }
+
+    internal static unsafe void azr(CAboutDlg* a)
+    {
+        bne((CDialog*)a);
+    }
+
+    internal static unsafe void azu(CAboutDlg* a)
+    {
+    }
+
+    internal static unsafe void azw(CZentaNexDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+
+        // BM_SETCHECK checks the first button and clears the second, so the pair stays exclusive.
+        // azx does the reverse.
+        SendMessageW(*(int*)((byte*)a + 151272), 241u, 1u, 0);
+        SendMessageW(*(int*)((byte*)a + 151400), 241u, 0u, 0);
+
+        bkm((CWnd*)a, 0);
+    }
+
+    internal static unsafe void azx(CZentaNexDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+
+        SendMessageW(*(int*)((byte*)a + 151272), 241u, 0u, 0);
+        SendMessageW(*(int*)((byte*)a + 151400), 241u, 1u, 0);
+
+        bkm((CWnd*)a, 0);
+    }
+
+    internal static unsafe void azy(CAboutDlg* a)
+    {
+    }
+
+    /// <summary>
+    /// The ID is cut to 16 bits because resource IDs are passed as a low-word value. Type 2 is
+    /// RT_BITMAP.
+    /// </summary>
+    internal static unsafe int bac(CBitmap* a, uint nIDResource)
+    {
+        ushort resourceId;
+
+        resourceId = (ushort)nIDResource;
+
+        return bnm((CGdiObject*)a, (void*)LoadBitmapW(AfxFindResourceHandle(resourceId, 2), resourceId));
+    }
+
+    internal static unsafe AFX_MSGMAP* bai(CHexEdit* a)
+    {
+        return baj();
+    }
+
+    internal static unsafe void bam(CHexEdit* a, CWnd* pNewWnd)
+    {
+        DestroyCaret();
+
+        bls((CWnd*)a);
+    }
+
+    internal static unsafe void ban(CHexEdit* a, uint nType, int cx, int cy)
+    {
+        bls((CWnd*)a);
+    }
+
+    /// <summary>
+    /// Vertical scroll handler, active only while the field at 128 is nonzero. 136 is the first
+    /// shown byte and moves in steps of the bytes per row (156). 160 holds the visible rows, so
+    /// with 16 per row and 10 rows a page is 160 bytes. Codes follow the Win32 SB_ values: 0 line
+    /// up, 1 line down, 2 page up, 3 page down, 4 thumb position, 5 thumb track.
+    /// </summary>
+    internal static unsafe void bao(CHexEdit* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
+    {
+        if (*(int*)((byte*)a + 128) != 0)
+        {
+            int prev;
+            int scrollCount, newState, pageSize, maxPos;
+
+            prev = *(int*)((byte*)a + 136);
+
+            switch (nSBCode)
+            {
+            case 0: // line up
+                if (prev > 0)
+                {
+                    newState = *(int*)((byte*)a + 136) - *(int*)((byte*)a + 156);
+                    *(int*)((byte*)a + 136) = newState;
+
+                    RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+                }
+
+                break;
+
+            case 1: // line down
+                scrollCount = *(int*)((byte*)a + 156);
+                // Line down stops once a full page would pass the end: with length 1000, 16 per
+                // row and 10 rows, the top cannot go beyond 840.
+                if (prev < *(int*)((byte*)a + 132) - *(int*)((byte*)a + 160) * scrollCount)
+                {
+                    newState = scrollCount + prev;
+                    *(int*)((byte*)a + 136) = newState;
+
+                    RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+                }
+
+                break;
+
+            case 2: // move to prev page
+                if (prev > 0)
+                {
+                    newState = prev - *(int*)((byte*)a + 160) * *(int*)((byte*)a + 156);
+                    *(int*)((byte*)a + 136) = newState;
+
+                    *(int*)((byte*)a + 136) = newState >= 0
+                        ? *(int*)((byte*)a + 136)
+                        : 0;
+
+                    RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+                }
+
+                break;
+
+            case 3: // move to next page
+                pageSize = *(int*)((byte*)a + 160) * *(int*)((byte*)a + 156);
+
+                maxPos = *(int*)((byte*)a + 132) - pageSize;
+                if (prev < maxPos)
+                {
+                    newState = prev + pageSize;
+                    *(int*)((byte*)a + 136) = newState;
+
+                    *(int*)((byte*)a + 136) =
+                        newState <= maxPos
+                            ? *(int*)((byte*)a + 136)
+                            : maxPos;
+
+                    RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+                }
+
+                break;
+
+            // SB_THUMBPOSITION is ignored. Only the tracking code 5 moves the view, and its nPos
+            // is in rows, so it is multiplied by the row size.
+            case 4: // SB_THUMBPOSITION
+                break;
+
+            case 5: // move to given position
+                *(int*)((byte*)a + 136) = *(int*)((byte*)a + 156) * (int)nPos;
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            // The scroll bar works in rows, not bytes.
+            SetScrollPos(*(int*)((byte*)a + 32), 1, *(int*)((byte*)a + 136) / *(int*)((byte*)a + 156), 1);
+
+            // When the scroll did not come from caret movement (180 == 0), the caret is shifted by
+            // the same number of bytes so it keeps its screen row. bbg and bbf set 180 to 1
+            // because they place the caret themselves.
+            if (*(int*)((byte*)a + 180) == 0)
+            {
+                newState = prev;
+                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + (*(int*)((byte*)a + 136) - newState);
+            }
+
+            bbi(a, *(int*)((byte*)a + 140));
+        }
+    }
+
+    internal static unsafe void bap(CHexEdit* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
+    {
+    }
+
+    internal static unsafe uint baq(CHexEdit* a)
+    {
+        return 4u;
+    }
+
+    /// <summary>
+    /// 0x300000 is WS_VSCROLL | WS_HSCROLL, added before the window is created.
+    /// </summary>
+    internal static unsafe int bar(CHexEdit* a, tagCREATESTRUCTW* cs)
+    {
+        *(int*)((byte*)cs + 32) = *(int*)((byte*)cs + 32) | 3145728;
+
+        return bom((CWnd*)a, cs);
+    }
+
+    internal static unsafe int bas(CHexEdit* a, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
+    {
+        void* font;
+
+        int ret = bol((CWnd*)a, lpszClassName, lpszWindowName, dwStyle | 3145728u, rect, pParentWnd, nID, pContext);
+        if (ret != 0)
+        {
+            CFont* halfHeightFont = (CFont*)((byte*)a + 188);
+            if (halfHeightFont == null)
+            {
+                font = null;
+            }
+            else
+            {
+                font = *(int**)((byte*)halfHeightFont + 4);
+            }
+
+            // WM_SETFONT with the handle held by the CFont at 188, with the redraw flag set.
+            SendMessageW(*(int*)((byte*)a + 32), 48u, font, 1);
+        }
+
+        return ret;
+    }
+
+    /// <summary>
+    /// A nonzero return to WM_ERASEBKGND tells Windows the background is handled, so nothing is
+    /// erased.
+    /// </summary>
+    internal static unsafe int bat(CHexEdit* a, CDC* pDC)
+    {
+        return 1;
+    }
+
+    /// <summary>
+    /// The arguments go to the fields out of parameter order: a to 164, h to 172, c to 168, w to
+    /// 176. 204 is set to 1 here and in bav whenever the layout settings change.
+    /// </summary>
+    internal static unsafe void bau(CHexEdit* e, int a, int h, int c, int w)
+    {
+        *(int*)((byte*)e + 172) = h;
+        *(int*)((byte*)e + 168) = c;
+        *(int*)((byte*)e + 164) = a;
+        *(int*)((byte*)e + 176) = w;
+
+        *(int*)((byte*)e + 204) = 1;
+    }
+
+    internal static unsafe void bav(CHexEdit* a, int bpr)
+    {
+        *(int*)((byte*)a + 156) = bpr;
+        *(int*)((byte*)a + 204) = 1;
+    }
+
+    internal static unsafe void bax(CHexEdit* a, uint nFlags, CPoint point)
+    {
+    }
+
+    /// <summary>
+    /// Maps a client-area point to a character cell and moves the caret there. Row = y / line
+    /// height (196), and x is rounded up to columns as (w + x) / w with w = char width (200), so w
+    /// 8 and x 20 give column 3. It returns (-1,-1) when the row is past the visible count (160) or
+    /// starts beyond the data length (132). The row check uses &lt;=, so one row below the last
+    /// full row is still accepted.
+    /// </summary>
+    internal static unsafe CPoint* bay(CHexEdit* a, CPoint* c, int x, int y)
+    {
+        y = y / *(int*)((byte*)a + 196);
+        if (y >= 0 && y <= *(int*)((byte*)a + 160))
+        {
+            int scrollCount, lineMargin;
+            int i = *(int*)((byte*)a + 156);
+            lineMargin = i * y;
+
+            if (lineMargin > *(int*)((byte*)a + 132))
+            {
+                *(int*)c = -1;
+                *(int*)((byte*)c + 4) = -1;
+
+                return c;
+            }
+
+            scrollCount = *(int*)((byte*)a + 200);
+            x = (scrollCount + x) / scrollCount;
+
+            int pageSize;
+
+            // The regions are tried left to right: address (164), hex (172), then text (168). The
+            // first region whose right edge is not passed wins. The address column is 4 or 8
+            // characters wide, following the flag at 176, and clicking it puts the caret at the
+            // row start in mode 0.
+            if (*(int*)((byte*)a + 164) != 0)
+            {
+                int unitCount;
+
+                if (*(int*)((byte*)a + 176) == 0)
+                {
+                    unitCount = 4;
+                }
+                else
+                {
+                    unitCount = 8;
+                }
+
+                if (x <= unitCount)
+                {
+                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 136) + lineMargin;
+                    *(int*)((byte*)a + 144) = 0;
+
+                    *(int*)c = 0;
+                    *(int*)((byte*)c + 4) = y;
+
+                    return c;
+                }
+            }
+            if (*(int*)((byte*)a + 172) != 0)
+            {
+                pageSize = *(int*)((byte*)a + 208) / scrollCount;
+
+                // In the hex column each byte takes 3 characters, starting at pixel 208 / w. A
+                // column not on a multiple of 3 is moved back by one before the byte index is
+                // taken. The mode parses as ((x/3 + x) & 1) | 2, so it is always 2 or 3. Example:
+                // w 8, start 64 px gives 8, and a click at 100 px gives column 13, then 12, byte
+                // (12 - 8) / 3 = 1, mode (4 + 12) & 1 | 2 = 2.
+                if (x < i * 3 + pageSize)
+                {
+                    if (x - x / 3 * 3 != 0)
+                    {
+                        x = x - 1;
+                    }
+
+                    *(int*)((byte*)a + 140) = (x - pageSize) / 3 + *(int*)((byte*)a + 136) + lineMargin;
+                    CHexEdit.EDITMODE position = (CHexEdit.EDITMODE)(x / 3 + x & 1 | 2);
+
+                    *(int*)((byte*)a + 144) = (int)position;
+
+                    *(int*)c = x;
+                    *(int*)((byte*)c + 4) = y;
+
+                    return c;
+                }
+            }
+            if (*(int*)((byte*)a + 168) != 0)
+            {
+                // The text column starts at pixel 212 / w with one character per byte, so the byte
+                // is top - start + rowOffset + x.
+                pageSize = *(int*)((byte*)a + 212) / scrollCount;
+
+                if (x <= pageSize + i)
+                {
+                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 136) - pageSize + lineMargin + x;
+
+                    *(int*)((byte*)a + 144) = 1;
+
+                    *(int*)c = x;
+                    *(int*)((byte*)c + 4) = y;
+
+                    return c;
+                }
+            }
+
+            *(int*)c = -1;
+            *(int*)((byte*)c + 4) = -1;
+
+            return c;
+        }
+
+        *(int*)c = -1;
+        *(int*)((byte*)c + 4) = -1;
+
+        return c;
+    }
+
+    /// <summary>
+    /// The caret spans the whole address column, 4 or 8 characters, as in bay. A thread owns a
+    /// single caret, so the old one is destroyed first.
+    /// </summary>
+    internal static unsafe void baz(CHexEdit* a)
+    {
+        int currentUnitDisplayCount;
+
+        DestroyCaret();
+
+        if (*(int*)((byte*)a + 176) == 0)
+        {
+            currentUnitDisplayCount = 4;
+        }
+        else
+        {
+            currentUnitDisplayCount = 8;
+        }
+
+        CreateCaret(*(int*)((byte*)a + 32), 0, *(int*)((byte*)a + 200) * currentUnitDisplayCount, *(int*)((byte*)a + 196));
+    }
+
+    /// <summary>
+    /// A one-character caret.
+    /// </summary>
+    internal static unsafe void bba(CHexEdit* a)
+    {
+        DestroyCaret();
+
+        CreateCaret(*(int*)((byte*)a + 32), 0, *(int*)((byte*)a + 200), *(int*)((byte*)a + 196));
+    }
+
+    internal static unsafe void bbd(CHexEdit* a, uint nFlags, CPoint point)
+    {
+        // Capture is released only while a selection exists (148 != -1).
+        if (*(int*)((byte*)a + 148) != -1)
+        {
+            ReleaseCapture();
+        }
+
+        bls((CWnd*)a);
+    }
+
+    /// <summary>
+    /// Key handler. The high bit of GetKeyState(VK_SHIFT) means Shift is down. 180 is saved and
+    /// forced to 1 so nested scrolls leave the caret alone, and it is restored at the end.
+    /// </summary>
+    internal static unsafe void bbf(CHexEdit* a, uint nChar, uint nRepCnt, uint nFlags)
+    {
+        int currentSelEnd;
+        int keyState = GetKeyState(16) & int.MinValue;
+        int pageSize;
+        int currentPos;
+        int currentMode;
+
+        int flagTemp = *(int*)((byte*)a + 180);
+
+        *(int*)((byte*)a + 180) = 1;
+
+        switch ((int)nChar)
+        {
+        case 9: // Tab
+            switch (*(int*)((byte*)a + 144))
+            {
+            case 0:
+                *(int*)((byte*)a + 144) = 2;
+                break;
+
+            case 1:
+                *(int*)((byte*)a + 144) = 2;
+                break;
+
+            case 2:
+            case 3:
+                *(int*)((byte*)a + 144) = 1;
+                break;
+            }
+
+            bbg(a, 0, 0);
+
+            break;
+
+        case 33: // Page Up
+            // On the first shifted move, 148 takes the caret as the anchor, and 152 follows the
+            // caret afterwards.
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                bao(a, 2u, 0u, null);
+                bbg(a, 0, 0);
+
+                *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
+
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+            bao(a, 2u, 0u, null);
+            bbg(a, 0, 0);
+
+            break;
+
+        case 34: // Page Down
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                bao(a, 3u, 0u, null);
+                bbg(a, 0, 0);
+
+                *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
+
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+            bao(a, 3u, 0u, null);
+            bbg(a, 0, 0);
+
+            break;
+
+        case 35: // End
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                if ((GetKeyState(17) & int.MinValue) != 0)
+                {
+                    currentSelEnd = *(int*)((byte*)a + 132);
+                    *(int*)((byte*)a + 140) = currentSelEnd - 1;
+                    pageSize = *(int*)((byte*)a + 156);
+
+                    // Ctrl+Shift+End scrolls so the last row is at the bottom, rounding to the
+                    // nearest row. Length 1000, 16 per row, 10 rows: (8 + 1000) / 16 - 10 = 53
+                    // rows.
+                    bao(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
+                    bbg(a, 0, 0);
+                }
+                else
+                {
+                    pageSize = *(int*)((byte*)a + 156);
+                    *(int*)((byte*)a + 140) = (*(int*)((byte*)a + 140) / pageSize + 1) * pageSize - 1;
+                    currentSelEnd = *(int*)((byte*)a + 132);
+
+                    if (*(int*)((byte*)a + 140) > currentSelEnd)
+                    {
+                        *(int*)((byte*)a + 140) = currentSelEnd - 1;
+                    }
+
+                    bbg(a, 0, 0);
+                }
+
+                *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+
+            if ((GetKeyState(17) & int.MinValue) != 0)
+            {
+                currentSelEnd = *(int*)((byte*)a + 132);
+                *(int*)((byte*)a + 140) = currentSelEnd - 1;
+
+                if (*(int*)((byte*)a + 184) != 0)
+                {
+                    bao(a, 5u, 0u, null);
+                }
+                else
+                {
+                    pageSize = *(int*)((byte*)a + 156);
+
+                    bao(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
+                }
+
+                bbg(a, 0, 0);
+            }
+            else
+            {
+                pageSize = *(int*)((byte*)a + 156);
+                *(int*)((byte*)a + 140) = (*(int*)((byte*)a + 140) / pageSize + 1) * pageSize - 1;
+                currentSelEnd = *(int*)((byte*)a + 132);
+
+                if (*(int*)((byte*)a + 140) > currentSelEnd)
+                {
+                    *(int*)((byte*)a + 140) = currentSelEnd - 1;
+                }
+
+                bbg(a, 0, 0);
+            }
+
+            break;
+
+        case 36: // Home
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                if ((GetKeyState(17) & int.MinValue) != 0)
+                {
+                    bao(a, 5u, 0u, null);
+                    bbg(a, 0, 0);
+                }
+                else
+                {
+                    pageSize = *(int*)((byte*)a + 156);
+                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / pageSize * pageSize;
+
+                    bbg(a, 0, 0);
+                }
+
+                *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
+
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+
+            if ((GetKeyState(17) & int.MinValue) != 0)
+            {
+                bao(a, 5u, 0u, null);
+
+                *(int*)((byte*)a + 140) = 0;
+                bbg(a, 0, 0);
+            }
+            else
+            {
+                pageSize = *(int*)((byte*)a + 156);
+                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / pageSize * pageSize;
+
+                bbg(a, 0, 0);
+            }
+
+            break;
+
+        case 37: // Left
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                bbg(a, -1, 0);
+
+                *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
+
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+            bbg(a, -1, 0);
+
+            break;
+
+        case 38: // Up
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                bbg(a, 0, -1);
+
+                *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
+
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+            bbg(a, 0, -1);
+
+            break;
+
+        case 39: // Right
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                bbg(a, 1, 0);
+
+                currentPos = *(int*)((byte*)a + 140);
+
+                *(int*)((byte*)a + 152) = currentPos;
+
+                currentMode = *(int*)((byte*)a + 144);
+
+                // In modes 2 and 3 the selection end is one past the caret, so the byte under the
+                // caret is included.
+                if (currentMode == 2 || currentMode == 3)
+                {
+                    *(int*)((byte*)a + 152) = currentPos + 1;
+                }
+
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+            bbg(a, 1, 0);
+
+            break;
+
+        case 40: // Down
+            if (keyState != 0)
+            {
+                if (*(int*)((byte*)a + 148) == -1)
+                {
+                    *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
+                }
+
+                bbg(a, 0, 1);
+
+                currentPos = *(int*)((byte*)a + 140);
+
+                *(int*)((byte*)a + 152) = currentPos;
+
+                currentMode = *(int*)((byte*)a + 144);
+
+                if (currentMode == 2 || currentMode == 3)
+                {
+                    *(int*)((byte*)a + 152) = currentPos + 1;
+                }
+
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+                break;
+            }
+
+            bbh(a, -1, -1);
+            bbg(a, 0, 1);
+
+            break;
+
+        case 45: // Insert
+            int selLen = *(int*)((byte*)a + 152) - *(int*)((byte*)a + 148);
+
+            // With no selection, or one whose end is before its start, one byte is used.
+            if (1 > selLen)
+            {
+                selLen = 1;
+            }
+
+            bbs(a, *(int*)((byte*)a + 140), selLen);
+            RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+
+            break;
+
+        case 46: // Delete
+            // A selection is deleted as a whole. Without one, only the byte under the caret is
+            // removed.
+            if (*(int*)((byte*)a + 148) != -1)
+            {
+                bbk(a);
+            }
+            else
+            {
+                currentPos = *(int*)((byte*)a + 140);
+
+                bbr(a, currentPos, currentPos + 1);
+                RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+            }
+
+            break;
+        }
+
+        *(int*)((byte*)a + 180) = flagTemp;
+    }
+
+    /// <summary>
+    /// Moves the caret x columns and y rows. Mode 0 does nothing. Mode 1 steps whole bytes. Modes 2
+    /// and 3 flip on every horizontal step and change the byte only on 2 to 3 leftward or 3 to 2
+    /// rightward, so two Left or Right presses cross one byte.
+    /// </summary>
+    internal static unsafe void bbg(CHexEdit* a, int x, int y)
+    {
+        switch (*(int*)((byte*)a + 144))
+        {
+        case 0:
+            return;
+
+        case 1:
+            *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + (*(int*)((byte*)a + 156) * y + x);
+            break;
+
+        case 2:
+            if (x != 0)
+            {
+                *(int*)((byte*)a + 144) = 3;
+            }
+
+            if (x == -1)
+            {
+                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) - 1;
+            }
+
+            *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + *(int*)((byte*)a + 156) * y;
+            break;
+
+        case 3:
+            if (x != 0)
+            {
+                *(int*)((byte*)a + 144) = 2;
+            }
+
+            if (x == 1)
+            {
+                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + 1;
+            }
+
+            *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + *(int*)((byte*)a + 156) * y;
+            break;
+        }
+
+        // A negative position is clamped to 0. A position at or past the length has the step's x
+        // and y subtracted again.
+        if (*(int*)((byte*)a + 140) < 0)
+        {
+            *(int*)((byte*)a + 140) = 0;
+        }
+
+        int bufferLastPosition2 = *(int*)((byte*)a + 140);
+
+        if (bufferLastPosition2 >= *(int*)((byte*)a + 132))
+        {
+            *(int*)((byte*)a + 140) = bufferLastPosition2 - *(int*)((byte*)a + 156) * y - x;
+        }
+
+        *(int*)((byte*)a + 180) = 1;
+
+        if (*(int*)((byte*)a + 140) < *(int*)((byte*)a + 136))
+        {
+            bao(a, 0u, 0u, null);
+        }
+
+        if (*(int*)((byte*)a + 140) >= *(int*)((byte*)a + 160) * *(int*)((byte*)a + 156) + *(int*)((byte*)a + 136))
+        {
+            bao(a, 1u, 0u, null);
+        }
+
+        *(int*)((byte*)a + 180) = 0;
+
+        bbi(a, *(int*)((byte*)a + 140));
+    }
+
+    /// <summary>
+    /// Deletes the range between 148 and 152 and leaves the caret at the selection start.
+    /// </summary>
+    internal static unsafe void bbk(CHexEdit* a)
+    {
+        int selStart = *(int*)((byte*)a + 148);
+        *(int*)((byte*)a + 140) = selStart;
+
+        int selEnd = *(int*)((byte*)a + 152);
+
+        bbr(a, selStart, selEnd);
+        bbi(a, *(int*)((byte*)a + 140));
+        RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+    }
+
+    internal static unsafe void bbm(CHexEdit* a)
+    {
+        bbl(a);
+
+        bbr(a, *(int*)((byte*)a + 148), *(int*)((byte*)a + 152));
+        RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+    }
+
+    /// <summary>
+    /// Selects every byte (0 up to the length) and removes the caret.
+    /// </summary>
+    internal static unsafe void bbo(CHexEdit* a)
+    {
+        *(int*)((byte*)a + 148) = 0;
+        *(int*)((byte*)a + 152) = *(int*)((byte*)a + 132);
+
+        DestroyCaret();
+
+        RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+    }
+
+    internal static unsafe void bbp(CHexEdit* a)
+    {
+    }
+
+    /// <summary>
+    /// Orders the selection so start &lt;= end by exchanging the values with XOR: start 9, end 4
+    /// becomes 4, 9.
+    /// </summary>
+    internal static unsafe void bbq(CHexEdit* a)
+    {
+        int selStart = *(int*)((byte*)a + 148);
+        int selEnd = *(int*)((byte*)a + 152);
+        int tempSelEnd, swapValue;
+
+        if (selStart > selEnd)
+        {
+            swapValue = selEnd ^ selStart;
+            *(int*)((byte*)a + 148) = swapValue;
+
+            tempSelEnd = swapValue ^ selEnd;
+            *(int*)((byte*)a + 152) = tempSelEnd;
+
+            *(int*)((byte*)a + 148) = *(int*)((byte*)a + 148) ^ tempSelEnd;
+        }
+    }
+
+    internal static unsafe void bbv(COleDataObject* a)
+    {
+        bnx(a);
+    }
+
+    /// <summary>
+    /// Type 4 is RT_MENU.
+    /// </summary>
+    internal static unsafe int bbw(CMenu* a, uint nIDResource)
+    {
+        ushort resourceId;
+
+        resourceId = (ushort)nIDResource;
+
+        return bnz(a, LoadMenuW(AfxFindResourceHandle(resourceId, 4), resourceId));
+    }
+
+    internal static unsafe CRuntimeClass* bbz()
+    {
+        return bla();
+    }
+
+    internal static unsafe void bce(CHexEditDlg* a, CDataExchange* pDX)
+    {
+        DDX_Control(pDX, 1025, (CWnd*)((byte*)a + 208));
+        DDX_Control(pDX, 1019, (CWnd*)((byte*)a + 336));
+        DDX_Check(pDX, 1020, (int*)((byte*)a + 568));
+        DDX_Check(pDX, 1021, (int*)((byte*)a + 572));
+        DDX_Check(pDX, 1022, (int*)((byte*)a + 576));
+        DDX_Check(pDX, 1024, (int*)((byte*)a + 580));
+        // DDX_Radio takes the first button of the group and stores the zero-based index of the
+        // checked one.
+        DDX_Radio(pDX, 1028, (int*)((byte*)a + 584));
+        DDX_Control(pDX, 1032, (CWnd*)((byte*)a + 592));
+        DDX_Control(pDX, 1033, (CWnd*)((byte*)a + 720));
+        DDX_Control(pDX, 1030, (CWnd*)((byte*)a + 872));
+        DDX_Control(pDX, 1034, (CWnd*)((byte*)a + 1000));
+        DDX_Control(pDX, 1035, (CWnd*)((byte*)a + 1128));
+        DDX_Check(pDX, 1036, (int*)((byte*)a + 1256));
+        DDX_Control(pDX, 1038, (CWnd*)((byte*)a + 1264));
+        DDX_Control(pDX, 1040, (CWnd*)((byte*)a + 1392));
+        DDX_Text(pDX, 1041, (ATL.bc*)((byte*)a + 1520));
+        DDX_Control(pDX, 1027, (CWnd*)((byte*)a + 1528));
+        // ID 1036 is bound twice: as a check value at 1256 and as a control at 1656.
+        DDX_Control(pDX, 1036, (CWnd*)((byte*)a + 1656));
+        DDX_Control(pDX, 1026, (CWnd*)((byte*)a + 1784));
+    }
+
+    internal static unsafe AFX_MSGMAP* bcf(CHexEditDlg* a)
+    {
+        return bcg();
+    }
+
+    /// <summary>
+    /// The trackbar position (TBM_GETPOS) becomes the bytes per row. 368 is 336 + 32, the hex
+    /// editor's own window handle.
+    /// </summary>
+    internal static unsafe void bci(CHexEditDlg* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
+    {
+        HWND__* sliderWnd = (HWND__*)*(int*)((byte*)a + 240);
+        int newBpr = SendMessageW(sliderWnd, 1024u, 0u, 0);
+
+        bav((CHexEdit*)((byte*)a + 336), newBpr);
+        RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
+
+        bmo((CWnd*)a, nSBCode, nPos, pScrollBar);
+    }
+
+    internal static unsafe HICON__* bck(CHexEditDlg* a)
+    {
+        return bls((CWnd*)a);
+    }
+
+    internal static unsafe void bcl(CHexEditDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+            *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
+
+        RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
+    }
+
+    internal static unsafe void bcm(CHexEditDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+            *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
+
+        RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
+    }
+
+    internal static unsafe void bcn(CHexEditDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+            *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
+
+        RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
+    }
+
+    internal static unsafe void bco(CHexEditDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+            *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
+
+        RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
+    }
+
+    internal static unsafe void bcp(CHexEditDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+
+        // Radio index 1 enables only 872. Other indices enable 1656 and 592, and enable 1000 and
+        // 1128 only when check 1256 is set.
+        if (*(int*)((byte*)a + 584) == 1)
+        {
+            bka((CWnd*)((byte*)a + 872), 1);
+            bka((CWnd*)((byte*)a + 1656), 0);
+            bka((CWnd*)((byte*)a + 592), 0);
+            bka((CWnd*)((byte*)a + 1000), 0);
+            bka((CWnd*)((byte*)a + 1128), 0);
+        }
+        else
+        {
+            bka((CWnd*)((byte*)a + 872), 0);
+            bka((CWnd*)((byte*)a + 1656), 1);
+            bka((CWnd*)((byte*)a + 592), 1);
+
+            if (*(int*)((byte*)a + 1256) != 0)
+            {
+                bka((CWnd*)((byte*)a + 1000), 1);
+                bka((CWnd*)((byte*)a + 1128), 1);
+            }
+        }
+
+        bkm((CWnd*)a, 0);
+    }
+
+    internal static unsafe void bcv(CHexEditDlg* a)
+    {
+        bkm((CWnd*)a, 1);
+
+        bka((CWnd*)((byte*)a + 1000), *(int*)((byte*)a + 1256));
+        bka((CWnd*)((byte*)a + 1128), *(int*)((byte*)a + 1256));
+    }
+
+    internal static unsafe void bdb(CHexEditDlg* a)
+    {
+        HWND__* comboWnd;
+
+        bkm((CWnd*)a, 1);
+
+        comboWnd = (HWND__*)*(int*)((byte*)a + 624);
+        // CB_GETCURSEL returns -1 when nothing is selected, which the byte cast turns into 255.
+        bcz(a, (byte)SendMessageW(comboWnd, 327u, 0u, 0));
+    }
+
+    internal static unsafe void bdc(CSimpleTreeCtrl.TreeCtrlItem* a)
+    {
+    }
+
+    internal static unsafe void bdd(CSimpleTreeCtrl* a, CSimpleTreeCtrl.TreeCtrlItem* item)
+    {
+    }
+
+    internal static unsafe void bde(CSimpleTreeCtrl* a, CSimpleTreeCtrl.TreeCtrlItem* item)
+    {
+    }
+
+    internal static unsafe void bdf(CSimpleTreeCtrl* a, CSimpleTreeCtrl.TreeCtrlItem* item)
+    {
+    }
+
+    internal static unsafe void bdg(CSimpleTreeCtrl* a)
+    {
+    }
+
+    internal static unsafe void bdn(MyNewTreeCtrl.NewTreeCtrlItem* a)
+    {
+    }
+
+    internal static unsafe void bdr(MyNewTreeCtrl* a, CSimpleTreeCtrl.TreeCtrlItem* item)
+    {
+    }
+
+    internal static unsafe CRuntimeClass* bds()
+    {
+        return bpa();
+    }
+
+    internal static unsafe AFX_MSGMAP* bdx(CMyTabCtrl* a)
+    {
+        return bdy();
+    }
+
+    internal static unsafe void beh(CMyTabCtrl* a, uint nFlags, CPoint point)
+    {
+        bls((CWnd*)a);
+
+        HWND__* tabWnd = (HWND__*)*(int*)((byte*)a + 32);
+        // TCM_GETCURFOCUS returns the index of the tab that has the focus.
+        int selectedTab = SendMessageW(tabWnd, 4911u, 0u, 0);
+
+        bej(a, selectedTab);
+    }
+
+    internal static unsafe void bei(CMyTabCtrl* a, tagNMHDR* pNMHDR, int* pResult)
+    {
+        HWND__* tabWnd = (HWND__*)*(int*)((byte*)a + 32);
+        int selectedTab = SendMessageW(tabWnd, 4911u, 0u, 0);
+
+        bej(a, selectedTab);
+
+        *pResult = 0;
+    }
+
+    internal static unsafe HBRUSH__* bek(CMyTabCtrl* a, CDC* pDC, CWnd* pWnd, uint nCtlColor)
+    {
+        HBRUSH__* result = bop((CWnd*)a, pDC, pWnd, nCtlColor);
+
+        // Only static controls (CTLCOLOR_STATIC) get a transparent background and the brush at
+        // 128, and only while 132 is set.
+        if (*(int*)((byte*)a + 132) != 0 && nCtlColor == 6u)
+        {
+            SetBkMode(*(int*)((byte*)pDC + 4), 1);
+
+            return (HBRUSH__*)*(int*)((byte*)a + 128);
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// Returning 1 keeps the message from being dispatched. Down and Up are swallowed and posted as
+    /// message 1525 with wParam 0 or 1. Right, Left and Tab reset 176 to -1 and pass on. Escape is
+    /// swallowed.
+    /// </summary>
+    internal static unsafe int bem(CMyTabCtrl* a, tagMSG* pMsg)
+    {
+        uint key;
+        uint message = (uint)(*(int*)((byte*)pMsg + 4));
+
+        if (message == 256u)
+        {
+            key = (uint)(*(int*)((byte*)pMsg + 8));
+
+            if (key == 40u)
+            {
+                PostMessageW(*(int*)((byte*)a + 32), 1525u, 0u, 0);
+
+                return 1;
+            }
+
+            if (key == 38u)
+            {
+                PostMessageW(*(int*)((byte*)a + 32), 1525u, 1u, 0);
+
+                return 1;
+            }
+
+            switch (key)
+            {
+            case 39u:
+            case 37u:
+            case 9u:
+                *(int*)((byte*)a + 176) = -1;
+                break;
+
+            case 27u:
+                return 1;
+            }
+        }
+        else if (message == 257u)
+        {
+            // A Space key-up posts 1524 with the original window handle and lParam 1. A
+            // left-button-up posts the same message with lParam 0.
+            if (*(int*)((byte*)pMsg + 8) == 32)
+            {
+                PostMessageW(*(int*)((byte*)a + 32), 1524u, (uint)(*(int*)pMsg), 1);
+            }
+        }
+        else if (message == 514u)
+        {
+            PostMessageW(*(int*)((byte*)a + 32), 1524u, (uint)(*(int*)pMsg), 0);
+        }
+
+        return boz((CWnd*)a, pMsg);
+    }
+
+    internal static unsafe int bep(CWnd* a, CDC* pDC)
+    {
+        return ReleaseDC(*(int*)((byte*)a + 32), *(int*)((byte*)pDC + 4));
+    }
+
+    internal static unsafe CDC* beq(CWnd* a)
+    {
+        return boh(GetDC(*(int*)((byte*)a + 32)));
+    }
+
+    internal static unsafe void bes(CSimpleTreeCtrl.TreeCtrlItem* a)
+    {
+    }
+
+    internal static unsafe void bet(CSimpleTreeCtrl.TreeCtrlItem* a, CPoint pos)
+    {
+    }
+
+    internal static unsafe void beu(CSimpleTreeCtrl.TreeCtrlItem* a)
+    {
+    }
+
+    internal static unsafe void bev(CSimpleTreeCtrl.TreeCtrlItem* a)
+    {
+    }
+
+    internal static unsafe void bew(CSimpleTreeCtrl* a, CSimpleTreeCtrl.TreeCtrlItem* item)
+    {
+    }
+
+    internal static unsafe int bfc(CSimpleTreeCtrl.TreeCtrlItem* a)
+    {
+        int startPointer = *(int*)((byte*)a + 20);
+        int endPointer = *(int*)((byte*)a + 24);
+        int totalBytes = endPointer - startPointer;
+
+        // the difference between the end and start pointers divided by 4
+        return totalBytes >> 2;
+    }
+}
