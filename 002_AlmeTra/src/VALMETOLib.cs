@@ -398,7 +398,8 @@ namespace AlmeTra
 
         /// <summary>
         /// The three-element arrays correspond to MAX_PDO_MAP_IMG in the native declaration.
-        /// Table's 24 entries work out to 3 maps × 8 objects each.
+        /// Table holds the native Table[3][8] row by row, since a two-dimensional array cannot be
+        /// marshalled by value: object j of map i is entry i * 8 + j of the 24.
         /// </summary>
         public struct PDO_CONFIG_HEAD
         {
@@ -410,7 +411,7 @@ namespace AlmeTra
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public UInt16[] ObjsCnt;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 24)]
-            public OBJ_ENTRY_T[,] Table;
+            public OBJ_ENTRY_T[] Table;
         }
 
         /// <summary>

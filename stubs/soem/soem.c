@@ -1,14 +1,7 @@
 /*
  * Stand-in for the native SOEM library that soemLib imports (".\lib.dll"). It drives no network
- * adapter: the slaves on the "bus" are read from a plain text file named by the environment
- * variable ALMETRA_BUS, one line per slave, blank lines and lines starting with '#' skipped:
- *
- *   eep_man eep_id eep_rev name Itype
- *   SM0start SM0length SM0flags ... SM3start SM3length SM3flags
- *   FMMU0func FMMU1func FMMU2func FMMU3func
- *   mbx_l mbx_wo mbx_rl mbx_ro mbx_proto hasdc blockLRW parent activeports
- *
- * (all on one line, separated by blanks; numbers in decimal or 0x hex, the name without blanks).
+ * adapter: the slaves on the "bus" are read from the plain text file named by the environment
+ * variable ALMETRA_BUS, in the format that ../bus.h describes.
  * ec_slavet below is written field by field from soemLib's C# declaration with the same widths
  * and default alignment, so that it has the size (320) and offsets (name at 276) Mono gives it.
  */
@@ -16,6 +9,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "../bus.h"
 
 #define EC_MAXSLAVE_DATA 32
 
@@ -120,75 +114,46 @@ typedef struct
     int *slavecount;
 } ecx_contextt;
 
-/* Reads the bus file into list (at most max entries) and returns how many slaves it holds. */
+/* Fills list (at most max entries) from the bus file and returns how many slaves it holds. */
 static int read_bus(ec_slavet *list, int max)
 {
-    const char *path = getenv("ALMETRA_BUS");
-    FILE *f;
-    char line[1024];
-    int count = 0;
+    bus_slave bus[EC_MAXSLAVE_DATA];
+    int count = bus_read(bus, EC_MAXSLAVE_DATA);
+    int i, j;
 
-    if (path == NULL || (f = fopen(path, "r")) == NULL)
-        return 0;
-    while (fgets(line, sizeof(line), f) != NULL)
+    for (i = 0; list != NULL && i < count && i < max; i++)
     {
-        unsigned long v[29];
-        char name[64];
-        char *p = line, *end;
-        int n, i;
+        ec_slavet *s = &list[i];
+        unsigned long *v = bus[i].v;
 
-        while (*p == ' ' || *p == '\t')
-            p++;
-        if (*p == '#' || *p == '\n' || *p == '\r' || *p == '\0')
-            continue;
-        for (i = 0; i < 3; i++)
-            v[i] = strtoul(p, &p, 0);
-        if (sscanf(p, " %63s%n", name, &n) != 1)
-            continue;
-        p += n;
-        for (i = 3; i < 29; i++)
+        memset(s, 0, sizeof(*s));
+        s->eep_man = v[BUS_MAN];
+        s->eep_id = v[BUS_ID];
+        s->eep_rev = v[BUS_REV];
+        strncpy(s->name, bus[i].name, sizeof(s->name) - 1);
+        s->Itype = v[BUS_ITYPE];
+        for (j = 0; j < 4; j++)
         {
-            v[i] = strtoul(p, &end, 0);
-            if (end == p)
-                break;
-            p = end;
+            s->SM[j].StartAddr = v[BUS_SM0 + 3 * j];
+            s->SM[j].SMlength = v[BUS_SM0 + 3 * j + 1];
+            s->SM[j].SMflags = v[BUS_SM0 + 3 * j + 2];
         }
-        if (i < 29)
-            continue;
-        if (list != NULL && count < max)
-        {
-            ec_slavet *s = &list[count];
-            memset(s, 0, sizeof(*s));
-            s->eep_man = v[0];
-            s->eep_id = v[1];
-            s->eep_rev = v[2];
-            strncpy(s->name, name, sizeof(s->name) - 1);
-            s->Itype = v[3];
-            for (i = 0; i < 4; i++)
-            {
-                s->SM[i].StartAddr = v[4 + 3 * i];
-                s->SM[i].SMlength = v[5 + 3 * i];
-                s->SM[i].SMflags = v[6 + 3 * i];
-            }
-            s->FMMU0func = v[16];
-            s->FMMU1func = v[17];
-            s->FMMU2func = v[18];
-            s->FMMU3func = v[19];
-            s->mbx_l = v[20];
-            s->mbx_wo = v[21];
-            s->mbx_rl = v[22];
-            s->mbx_ro = v[23];
-            s->mbx_proto = v[24];
-            s->hasdc = v[25];
-            s->blockLRW = v[26];
-            s->parent = v[27];
-            s->activeports = v[28];
-            s->configadr = 0x1001 + count;
-            s->state = 1;
-        }
-        count++;
+        s->FMMU0func = v[BUS_FMMU0];
+        s->FMMU1func = v[BUS_FMMU0 + 1];
+        s->FMMU2func = v[BUS_FMMU0 + 2];
+        s->FMMU3func = v[BUS_FMMU0 + 3];
+        s->mbx_l = v[BUS_MBX_L];
+        s->mbx_wo = v[BUS_MBX_WO];
+        s->mbx_rl = v[BUS_MBX_RL];
+        s->mbx_ro = v[BUS_MBX_RO];
+        s->mbx_proto = v[BUS_MBX_PROTO];
+        s->hasdc = v[BUS_HASDC];
+        s->blockLRW = v[BUS_BLOCKLRW];
+        s->parent = v[BUS_PARENT];
+        s->activeports = v[BUS_ACTIVEPORTS];
+        s->configadr = 0x1001 + i;
+        s->state = 1;
     }
-    fclose(f);
     return count;
 }
 
