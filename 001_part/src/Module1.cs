@@ -128,6 +128,32 @@ internal partial class Module1
         return baj();
     }
 
+    private static unsafe AFX_MSGMAP* hexEditMap;
+
+    /// <summary>
+    /// The hex editor's message map: key down, vertical and horizontal scroll, the left button
+    /// down and up, mouse move, erase background, dialog code, kill focus and size.
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* baj()
+    {
+        if (hexEditMap == null)
+        {
+            hexEditMap = AfxMessageMap(
+                new AFX_MSGMAP_ENTRY(256u, 0u, 0u, 0u, AfxSig.Key, (void*)(delegate*<CHexEdit*, uint, uint, uint, void>)&bbf),
+                new AFX_MSGMAP_ENTRY(277u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEdit*, uint, uint, CScrollBar*, void>)&bao),
+                new AFX_MSGMAP_ENTRY(276u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEdit*, uint, uint, CScrollBar*, void>)&bap),
+                new AFX_MSGMAP_ENTRY(513u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&bbc),
+                new AFX_MSGMAP_ENTRY(514u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&bbd),
+                new AFX_MSGMAP_ENTRY(512u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&bax),
+                new AFX_MSGMAP_ENTRY(20u, 0u, 0u, 0u, AfxSig.EraseBkgnd, (void*)(delegate*<CHexEdit*, CDC*, int>)&bat),
+                new AFX_MSGMAP_ENTRY(135u, 0u, 0u, 0u, AfxSig.DlgCode, (void*)(delegate*<CHexEdit*, uint>)&baq),
+                new AFX_MSGMAP_ENTRY(8u, 0u, 0u, 0u, AfxSig.Focus, (void*)(delegate*<CHexEdit*, CWnd*, void>)&bam),
+                new AFX_MSGMAP_ENTRY(5u, 0u, 0u, 0u, AfxSig.Size, (void*)(delegate*<CHexEdit*, uint, int, int, void>)&ban));
+        }
+
+        return hexEditMap;
+    }
+
     internal static unsafe void bam(CHexEdit* a, CWnd* pNewWnd)
     {
         DestroyCaret();
@@ -465,6 +491,19 @@ internal partial class Module1
         DestroyCaret();
 
         CreateCaret(*(int*)((byte*)a + 32), 0, *(int*)((byte*)a + 200), *(int*)((byte*)a + 196));
+    }
+
+    /// <summary>
+    /// Left button down: the caret goes to the cell bay finds (a click outside every column
+    /// leaves it where it is) and the selection is cleared.
+    /// </summary>
+    internal static unsafe void bbc(CHexEdit* a, uint nFlags, CPoint point)
+    {
+        CPoint cell;
+
+        bay(a, &cell, point.x, point.y);
+        bbh(a, -1, -1);
+        bbi(a, *(int*)((byte*)a + 140));
     }
 
     internal static unsafe void bbd(CHexEdit* a, uint nFlags, CPoint point)
@@ -910,6 +949,71 @@ internal partial class Module1
     }
 
     /// <summary>
+    /// Sets the selection to start..end (-1, -1 clears it), ordered, and redraws.
+    /// </summary>
+    internal static unsafe void bbh(CHexEdit* a, int start, int end)
+    {
+        *(int*)((byte*)a + 148) = start;
+        *(int*)((byte*)a + 152) = end;
+
+        bbq(a);
+
+        RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+    }
+
+    /// <summary>
+    /// Creates the caret that fits the mode (baz in mode 0, bba otherwise) and places it on the
+    /// address's cell, the inverse of bay: row (address - top) / bytes per row, column from the
+    /// hex start at 208 (3 characters a byte, one more in mode 3) or from the text start at 212
+    /// (one a byte). An address off the visible rows hides the caret.
+    /// </summary>
+    internal static unsafe void bbi(CHexEdit* a, int address)
+    {
+        int mode = *(int*)((byte*)a + 144);
+        int offset = address - *(int*)((byte*)a + 136);
+        int bytesPerRow = *(int*)((byte*)a + 156);
+        int charWidth = *(int*)((byte*)a + 200);
+        int row, column, x;
+
+        if (mode == 0)
+        {
+            baz(a);
+        }
+        else
+        {
+            bba(a);
+        }
+
+        row = offset / bytesPerRow;
+        if (offset < 0 || row >= *(int*)((byte*)a + 160))
+        {
+            HideCaret(*(int*)((byte*)a + 32));
+
+            return;
+        }
+
+        column = offset - row * bytesPerRow;
+
+        switch (mode)
+        {
+        case 0:
+            x = 0;
+            break;
+
+        case 1:
+            x = *(int*)((byte*)a + 212) + column * charWidth;
+            break;
+
+        default:
+            x = *(int*)((byte*)a + 208) + (column * 3 + (mode == 3 ? 1 : 0)) * charWidth;
+            break;
+        }
+
+        SetCaretPos(x, row * *(int*)((byte*)a + 196));
+        ShowCaret(*(int*)((byte*)a + 32));
+    }
+
+    /// <summary>
     /// Deletes the range between 148 and 152 and leaves the caret at the selection start.
     /// </summary>
     internal static unsafe void bbk(CHexEdit* a)
@@ -922,6 +1026,41 @@ internal partial class Module1
         bbr(a, selStart, selEnd);
         bbi(a, *(int*)((byte*)a + 140));
         RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
+    }
+
+    /// <summary>
+    /// Copies the selected bytes to the clipboard as they are, in a format of the editor's own
+    /// (0x200, the first private one).
+    /// </summary>
+    internal static unsafe void bbl(CHexEdit* a)
+    {
+        bbq(a);
+
+        int selStart = *(int*)((byte*)a + 148);
+        int count = *(int*)((byte*)a + 152) - selStart;
+
+        if (selStart < 0 || count <= 0)
+        {
+            return;
+        }
+
+        int hData = *(int*)((byte*)a + 128);
+        int hClip = LocalAlloc(0u, (uint)count);
+        byte* source = (byte*)LocalLock(hData) + selStart;
+        byte* copy = (byte*)LocalLock(hClip);
+
+        for (int i = 0; i < count; i++)
+        {
+            copy[i] = source[i];
+        }
+
+        LocalUnlock(hClip);
+        LocalUnlock(hData);
+
+        OpenClipboard(*(int*)((byte*)a + 32));
+        EmptyClipboard();
+        SetClipboardData(0x200u, hClip);
+        CloseClipboard();
     }
 
     internal static unsafe void bbm(CHexEdit* a)
@@ -969,6 +1108,60 @@ internal partial class Module1
 
             *(int*)((byte*)a + 148) = *(int*)((byte*)a + 148) ^ tempSelEnd;
         }
+    }
+
+    /// <summary>
+    /// Removes the bytes from start up to end through the data handle at 128, shortens the length
+    /// at 132 and clears the selection.
+    /// </summary>
+    internal static unsafe void bbr(CHexEdit* a, int start, int end)
+    {
+        int length = *(int*)((byte*)a + 132);
+
+        if (0 <= start && start < end && end <= length)
+        {
+            int hData = *(int*)((byte*)a + 128);
+            byte* data = (byte*)LocalLock(hData);
+
+            for (int i = end; i < length; i++)
+            {
+                data[i - (end - start)] = data[i];
+            }
+
+            LocalUnlock(hData);
+
+            length = length - (end - start);
+            *(int*)((byte*)a + 132) = length;
+            *(int*)((byte*)a + 128) = LocalReAlloc(hData, (uint)length, 2u);
+        }
+
+        *(int*)((byte*)a + 148) = -1;
+        *(int*)((byte*)a + 152) = -1;
+    }
+
+    /// <summary>
+    /// Inserts count zero bytes at at through the data handle at 128 and lengthens 132.
+    /// </summary>
+    internal static unsafe void bbs(CHexEdit* a, int at, int count)
+    {
+        int length = *(int*)((byte*)a + 132);
+        int hData = LocalReAlloc(*(int*)((byte*)a + 128), (uint)(length + count), 2u);
+        byte* data = (byte*)LocalLock(hData);
+
+        for (int i = length - 1; i >= at; i--)
+        {
+            data[i + count] = data[i];
+        }
+
+        for (int i = at; i < at + count; i++)
+        {
+            data[i] = 0;
+        }
+
+        LocalUnlock(hData);
+
+        *(int*)((byte*)a + 128) = hData;
+        *(int*)((byte*)a + 132) = length + count;
     }
 
     internal static unsafe void bbv(COleDataObject* a)
@@ -1022,6 +1215,31 @@ internal partial class Module1
     internal static unsafe AFX_MSGMAP* bcf(CHexEditDlg* a)
     {
         return bcg();
+    }
+
+    private static unsafe AFX_MSGMAP* hexEditDlgMap;
+
+    /// <summary>
+    /// The dialog's message map: the slider's horizontal scroll, the check boxes 1020, 1021,
+    /// 1022, 1024 and 1036, the radio group 1028, the combo box 1032 and the drag icon.
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* bcg()
+    {
+        if (hexEditDlgMap == null)
+        {
+            hexEditDlgMap = AfxMessageMap(
+                new AFX_MSGMAP_ENTRY(276u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEditDlg*, uint, uint, CScrollBar*, void>)&bci),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1020u, 1020u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcl),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1021u, 1021u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcm),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1022u, 1022u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcn),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1024u, 1024u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bco),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1028u, 1029u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcp),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1036u, 1036u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcv),
+                new AFX_MSGMAP_ENTRY(273u, 1u, 1032u, 1032u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bdb),
+                new AFX_MSGMAP_ENTRY(55u, 0u, 0u, 0u, AfxSig.Icon, (void*)(delegate*<CHexEditDlg*, HICON__*>)&bck));
+        }
+
+        return hexEditDlgMap;
     }
 
     /// <summary>
@@ -1118,6 +1336,14 @@ internal partial class Module1
         bka((CWnd*)((byte*)a + 1128), *(int*)((byte*)a + 1256));
     }
 
+    /// <summary>
+    /// Keeps what the combo box 1032 chose, 255 for nothing.
+    /// </summary>
+    internal static unsafe void bcz(CHexEditDlg* a, byte choice)
+    {
+        a->comboChoice = choice;
+    }
+
     internal static unsafe void bdb(CHexEditDlg* a)
     {
         HWND__* comboWnd;
@@ -1167,6 +1393,25 @@ internal partial class Module1
         return bdy();
     }
 
+    private static unsafe AFX_MSGMAP* tabCtrlMap;
+
+    /// <summary>
+    /// The tab control's message map: the left button down, its own selection change
+    /// (TCN_SELCHANGE) and the control colour.
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* bdy()
+    {
+        if (tabCtrlMap == null)
+        {
+            tabCtrlMap = AfxMessageMap(
+                new AFX_MSGMAP_ENTRY(513u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CMyTabCtrl*, uint, CPoint, void>)&beh),
+                new AFX_MSGMAP_ENTRY(78u, unchecked((uint)-551), 0u, 0u, AfxSig.Notify, (void*)(delegate*<CMyTabCtrl*, tagNMHDR*, int*, void>)&bei),
+                new AFX_MSGMAP_ENTRY(25u, 0u, 0u, 0u, AfxSig.CtlColor, (void*)(delegate*<CMyTabCtrl*, CDC*, CWnd*, uint, HBRUSH__*>)&bek));
+        }
+
+        return tabCtrlMap;
+    }
+
     internal static unsafe void beh(CMyTabCtrl* a, uint nFlags, CPoint point)
     {
         bls((CWnd*)a);
@@ -1186,6 +1431,18 @@ internal partial class Module1
         bej(a, selectedTab);
 
         *pResult = 0;
+    }
+
+    /// <summary>
+    /// Makes the tab the selected one (TCM_SETCURSEL) and redraws the control.
+    /// </summary>
+    internal static unsafe void bej(CMyTabCtrl* a, int tab)
+    {
+        HWND__* tabWnd = (HWND__*)*(int*)((byte*)a + 32);
+
+        SendMessageW(tabWnd, 4876u, (uint)tab, 0);
+
+        RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
     }
 
     internal static unsafe HBRUSH__* bek(CMyTabCtrl* a, CDC* pDC, CWnd* pWnd, uint nCtlColor)
