@@ -12,7 +12,7 @@ internal static unsafe class Program
     private static void Step(string action)
     {
         byte* h = (byte*)hex;
-        Console.WriteLine("{0,-34} caret {1} mode {2}, selection {3}..{4}, top {5}, length {6}, {7} a row | {8}",
+        Console.WriteLine("{0,-38} caret {1} mode {2}, selection {3}..{4}, top {5}, length {6}, {7} a row | {8}",
             action, *(int*)(h + 140), (CHexEdit.EDITMODE)(*(int*)(h + 144)), *(int*)(h + 148), *(int*)(h + 152),
             *(int*)(h + 136), *(int*)(h + 132), *(int*)(h + 156), Module1.AfxHostState());
     }
@@ -119,10 +119,10 @@ internal static unsafe class Program
         Click(hDlg, 1036, 1);
         Step("check box 1036 set");
         Module1.SendMessageW(hDlg, 273u, 1032u | 1u << 16, *(int*)((byte*)dlg + 624));
-        Console.WriteLine("combo box 1032 with nothing chosen: choice {0}", dlg->comboChoice);
+        Step("combo box 1032, nothing: " + dlg->comboChoice);
         Module1.SendMessageW(*(int*)((byte*)dlg + 624), 334u, 2u, 0);
         Module1.SendMessageW(hDlg, 273u, 1032u | 1u << 16, *(int*)((byte*)dlg + 624));
-        Console.WriteLine("combo box 1032 with item 2 chosen: choice {0}", dlg->comboChoice);
+        Step("combo box 1032, item 2: " + dlg->comboChoice);
 
         // A tab control: a click selects the tab that has the focus, and so does its own
         // selection change notification.
@@ -131,13 +131,13 @@ internal static unsafe class Program
         int hTab = *(int*)((byte*)tab + 32);
         Module1.SendMessageW(hTab, 4912u, 2u, 0);
         Module1.SendMessageW(hTab, 513u, 0u, 10 << 16 | 100);
-        Console.WriteLine("tab control click on tab 2: selected {0}", Module1.SendMessageW(hTab, 4875u, 0u, 0));
+        Step("tab click, focus 2: selected " + Module1.SendMessageW(hTab, 4875u, 0u, 0));
         Module1.SendMessageW(hTab, 4912u, 1u, 0);
         tagNMHDR nm = new tagNMHDR { hwndFrom = hTab, code = unchecked((uint)-551) };
         Module1.SendMessageW(hTab, 78u, 0ul, (long)&nm);
-        Console.WriteLine("tab control selection change to tab 1: selected {0}", Module1.SendMessageW(hTab, 4875u, 0u, 0));
+        Step("tab change, focus 1: selected " + Module1.SendMessageW(hTab, 4875u, 0u, 0));
         tagMSG down = new tagMSG { hwnd = hTab, message = 256u, wParam = 40u };
-        Console.WriteLine("tab control pre-translates Down: handled {0}", Module1.bem(tab, &down));
+        Step("tab pre-translates Down: " + Module1.bem(tab, &down));
 
         // The main dialog: its config-pin check box and radio pair, with handles the host gives.
         CZentaNexDlg* main = Module1.AfxNew<CZentaNexDlg>(null);
