@@ -389,7 +389,8 @@ internal unsafe partial class Module1
 
     internal static int ReleaseDC(int hWnd, int hDC)
     {
-        return bkModes.Remove(hDC) || hDC != 0 ? 1 : 0;
+        bkModes.Remove(hDC);
+        return hDC != 0 ? 1 : 0;
     }
 
     internal static int EnableWindow(int hWnd, int bEnable)
