@@ -21,6 +21,15 @@ namespace AlmeTra.Tests
             CPoint caret;
             Module1.GetCaretPos(&caret);
             Assert.Equal(new[] { 168, 0 }, new[] { caret.x, caret.y });
+
+            // Shift+Left from the text cell of byte 5 selects 5..3, and Delete removes 3 and 4.
+            Module1.SendMessageW(Hwnd(hex), 513u, 0u, 4 << 16 | 468);
+            Key(hex, 37, 16);
+            Key(hex, 37, 16);
+            Assert.Equal(new[] { 3, 1, 5, 3 }, new[] { F(hex, 140), F(hex, 144), F(hex, 148), F(hex, 152) });
+            Key(hex, 46);
+            Assert.Equal(new[] { 60, -1, -1 }, new[] { F(hex, 132), F(hex, 148), F(hex, 152) });
+            Assert.Equal(new byte[] { 2, 7, 8 }, Data(hex).Skip(2).Take(3));
         }
 
         [Fact]

@@ -1111,12 +1111,19 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Removes the bytes from start up to end through the data handle at 128, shortens the length
-    /// at 132 and clears the selection.
+    /// Removes the bytes between start and end, whichever of the two comes first, through the data
+    /// handle at 128, shortens the length at 132 and clears the selection.
     /// </summary>
     internal static unsafe void bbr(CHexEdit* a, int start, int end)
     {
         int length = *(int*)((byte*)a + 132);
+
+        if (start > end)
+        {
+            int swapValue = start;
+            start = end;
+            end = swapValue;
+        }
 
         if (0 <= start && start < end && end <= length)
         {
