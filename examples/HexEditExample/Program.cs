@@ -2,8 +2,8 @@ using System;
 
 /// <summary>
 /// Does the host's part for 001_part's handlers, on the Win32/MFC stand-in: creates a hex editor
-/// dialog, a tab control and the main dialog, sends what a user's actions send through the
-/// message maps, and prints one line of state after each.
+/// dialog, a tab control, the main dialog and an about box, sends what a user's actions send
+/// through the message maps, and prints one line of state after each.
 /// </summary>
 internal static unsafe class Program
 {
@@ -157,6 +157,12 @@ internal static unsafe class Program
         Step("main dialog: config pin disabled");
         Module1.azh(main);
         Step("main dialog: azh");
+
+        // The about box, ended by its OK button (azr).
+        CAboutDlg* about = Module1.AfxNew<CAboutDlg>(null);
+        Module1.bol((CWnd*)about, null, null, 0u, null, null, 0u, null);
+        Module1.azr(about);
+        Step("about box " + *(int*)((byte*)about + 32) + ": OK (azr)");
         return 0;
     }
 }

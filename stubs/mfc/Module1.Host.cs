@@ -740,7 +740,7 @@ internal unsafe partial class Module1
     {
         StringBuilder s = new StringBuilder();
         s.AppendFormat("caret {0}", caretOwner == 0 ? "none" : string.Format("{0}x{1} at ({2},{3}){4}", caretWidth, caretHeight, caretX, caretY, caretShown ? "" : " hidden"));
-        List<string> disabled = new List<string>(), checks = new List<string>();
+        List<string> disabled = new List<string>(), checks = new List<string>(), ended = new List<string>();
         foreach (KeyValuePair<int, Window> w in windows)
         {
             string name = w.Value.id != 0 ? w.Value.id.ToString() : "#" + w.Key;
@@ -748,8 +748,10 @@ internal unsafe partial class Module1
                 disabled.Add(name);
             if (w.Value.check != 0)
                 checks.Add(name + "=" + w.Value.check);
+            if (w.Value.endCode != -1)
+                ended.Add(name + "=" + w.Value.endCode);
         }
-        s.AppendFormat("; disabled [{0}]; checked [{1}]; pin {2}; posted [", string.Join(" ", disabled), string.Join(" ", checks), ax9ConfigPin);
+        s.AppendFormat("; disabled [{0}]; checked [{1}]; ended [{2}]; pin {3}; posted [", string.Join(" ", disabled), string.Join(" ", checks), string.Join(" ", ended), ax9ConfigPin);
         foreach (tagMSG m in postedMessages)
         {
             s.AppendFormat(" {0}({1},{2})", m.message, m.wParam, m.lParam);
