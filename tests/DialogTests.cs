@@ -154,6 +154,11 @@ namespace AlmeTra.Tests
             Module1.SendMessageW(pin, 241u, 0u, 0);
             Module1.azq(main);
             Assert.Equal(0u, Module1.ax9ConfigPin);
+            Module1.azh(main);
+            Assert.Equal(0, Module1.IsWindowEnabled(pin));
+            F(main, 150576) = 1;
+            Module1.azh(main);
+            Assert.Equal(1, Module1.IsWindowEnabled(pin));
 
             CAboutDlg* about = Module1.AfxNew<CAboutDlg>(null);
             Module1.bol((CWnd*)about, null, null, 0u, null, null, 0u, null);

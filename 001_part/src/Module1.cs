@@ -57,7 +57,7 @@ internal partial class Module1
         }
         else
         {
-            bka((CWnd*)((byte*)a + 150984), 1);
+            bka((CWnd*)((byte*)a + 150984), 0);
         }
     }
 
