@@ -46,6 +46,20 @@ namespace AlmeTra.Tests
             Assert.Equal(new[] { "#x1600", "#x1601", null }, s.sm[0].pdoIndex.Take(3));
             Assert.Equal(32, s.sm[0].bitLength);
             Assert.Equal(16, s.sm[1].bitLength);
+
+            // Two slots of a two-PDO module, then a module with three: every PDO keeps its own table.
+            s = Esi.Slave("#x3000", Esi.Eeprom(0x1DD, 0x3000));
+            s.countSendRecvLength();
+            string[] pdos = s.txPDOs.Cast<System.Xml.XmlNode>().Concat(s.rxPDOs.Cast<System.Xml.XmlNode>()).Select(n => n["Index"].InnerText).ToArray();
+            Assert.Equal(new[] { "#x1a00", "#x1a01", "#x1a10", "#x1a11", "#x1a20", "#x1a21", "#x1a22" }, pdos.Take(7));
+            Assert.Equal(Enumerable.Range(0, 14), pdos.Select(i => s.PDOIndex[i]));
+            Assert.Equal(new[] { "#x6000:1", "#x6000:2", "#x6010:1", "#x6010:2", "#x6020:1", "#x6020:2", "#x6020:3",
+                "#x7000:1", "#x7000:2", "#x7010:1", "#x7010:2", "#x7020:1", "#x7020:2", "#x7020:3" },
+                s.PDOContent.Select(t => t.Rows[0]["Index"] + ":" + t.Rows[0]["SubIndex"]));
+            Assert.Equal(new[] { 1, 1, 1, 1, 1, 1, -1 }, s.txPDOSM);
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, -1 }, s.rxPDOSM);
+            Assert.Equal(new[] { 112, 80 }, new[] { s.recvLength, s.sendLength });
+            Assert.Equal(new[] { 80, 112 }, new[] { s.sm[0].bitLength, s.sm[1].bitLength });
         }
 
         [Fact]
@@ -68,6 +82,9 @@ namespace AlmeTra.Tests
         {
             SlaveInfo s = Esi.Slave("#x2000", Esi.Eeprom(0x1DD, 0x2000));
 
+            Assert.Equal(new[] { "#x6040", "0", "16", "Controlword", "UINT" }, s.getFromDictionary("#x6040", "0", false));
+            // No PDOs and no slots: no tables to search.
+            s = Esi.Slave("#x4000", Esi.Eeprom(0x1DD, 0x4000));
             Assert.Equal(new[] { "#x6040", "0", "16", "Controlword", "UINT" }, s.getFromDictionary("#x6040", "0", false));
         }
 

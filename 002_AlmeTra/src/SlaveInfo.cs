@@ -152,6 +152,7 @@ namespace AlmeTra
                 rxPDOs = this.deviceNode.SelectNodes("RxPdo");
                 txPDOSM = new int[txPDOs.Count];
                 rxPDOSM = new int[rxPDOs.Count];
+                PDOContent = new DataTable[0];
                     // A device with its own TxPdo/RxPdo entries is treated as non-modular. It
                     // returns early, and Slots is never read.
                     if (txPDOs.Count + rxPDOs.Count > 0)
@@ -268,6 +269,10 @@ namespace AlmeTra
                     }
                     XmlNodeList slotList = this.deviceNode.SelectNodes("Slots/Slot");
                     int cnt = 0;
+                    // txCnt and rxCnt count the PDOs of the earlier slots. The rx tables are kept
+                    // apart until every slot is read, and then put after all the tx tables.
+                    int txCnt = 0, rxCnt = 0;
+                    DataTable[] rxContent = new DataTable[0];
                     for (int i = 0; i < slotList.Count; i++)
                     {
                         foreach (XmlNode n in slotList[i].ChildNodes)
@@ -297,28 +302,24 @@ namespace AlmeTra
                                                     {
                                                         txPDOs = modulesList[j].SelectNodes("TxPdo");
                                                         rxPDOs = modulesList[j].SelectNodes("RxPdo");
-                                                        // The arrays are sized only once, from the first
-                                                        // matching module's PDO counts multiplied by the
-                                                        // number of slots. Later modules are written into
-                                                        // the same fixed-size arrays.
-                                                        if (PDOContent == null)
-                                                        {
-                                                            PDOContent = new DataTable[(txPDOs.Count + rxPDOs.Count) * slotList.Count];
-                                                            txPDOSM = new int[txPDOs.Count * slotList.Count];
-                                                            rxPDOSM = new int[rxPDOs.Count * slotList.Count];
-                                                        }
+                                                        // The arrays grow by this module's PDO counts, so
+                                                        // each slot's module may have its own.
+                                                        Array.Resize(ref PDOContent, txCnt + txPDOs.Count);
+                                                        Array.Resize(ref rxContent, rxCnt + rxPDOs.Count);
+                                                        Array.Resize(ref txPDOSM, txCnt + txPDOs.Count);
+                                                        Array.Resize(ref rxPDOSM, rxCnt + rxPDOs.Count);
                                                         for (int k=0;k<txPDOs.Count;k++)
                                                         {
                                                             XmlElement pdo = tempXmlDoc.CreateElement("TxPdo");
                                                             if (txPDOs[k].Attributes["Sm"] != null)
                                                             {
                                                                 pdo.SetAttribute("Sm", txPDOs[k].Attributes["Sm"].Value);
-                                                                // k+cnt is the tx position for this slot. With one
-                                                                // tx PDO per module, slot 2 writes position 2.
-                                                                txPDOSM[k+cnt] = int.Parse(txPDOs[k].Attributes["Sm"].Value);
+                                                                // k+txCnt is the tx position for this slot. With two
+                                                                // tx PDOs per module, slot 1 writes positions 2 and 3.
+                                                                txPDOSM[k + txCnt] = int.Parse(txPDOs[k].Attributes["Sm"].Value);
                                                             }
                                                             else
-                                                                txPDOSM[k+cnt] = -1;
+                                                                txPDOSM[k + txCnt] = -1;
                                                             txPDOsElement.AppendChild(pdo);
                                                             string sIndex;
                                                             if (txPDOs[k]["Index"].Attributes["DependOnSlot"]!=null)
@@ -344,21 +345,21 @@ namespace AlmeTra
                                                             // countSendRecvLength looks it up using the Index
                                                             // text written into the temporary tree, so both must
                                                             // stay identical.
-                                                            PDOIndex.Add(sIndex, k+cnt);
-                                                            PDOContent[k + cnt] = new DataTable();
-                                                            PDOContent[k + cnt].Columns.Add("Index", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("SubIndex", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("Size", typeof(Int32));
-                                                            PDOContent[k + cnt].Columns.Add("Offset", typeof(Int32));
-                                                            PDOContent[k + cnt].Columns.Add("Name", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("Type", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("Default", typeof(String));
+                                                            PDOIndex.Add(sIndex, k + txCnt);
+                                                            PDOContent[k + txCnt] = new DataTable();
+                                                            PDOContent[k + txCnt].Columns.Add("Index", typeof(String));
+                                                            PDOContent[k + txCnt].Columns.Add("SubIndex", typeof(String));
+                                                            PDOContent[k + txCnt].Columns.Add("Size", typeof(Int32));
+                                                            PDOContent[k + txCnt].Columns.Add("Offset", typeof(Int32));
+                                                            PDOContent[k + txCnt].Columns.Add("Name", typeof(String));
+                                                            PDOContent[k + txCnt].Columns.Add("Type", typeof(String));
+                                                            PDOContent[k + txCnt].Columns.Add("Default", typeof(String));
                                                             XmlNodeList fixedPDOList = txPDOs[k].SelectNodes("Entry");
                                                             foreach (XmlNode fixedItem in fixedPDOList)
                                                             {
                                                                 XmlElement entry = tempXmlDoc.CreateElement("Entry");
                                                                 pdo.AppendChild(entry);
-                                                                DataRow row = PDOContent[k + cnt].NewRow();
+                                                                DataRow row = PDOContent[k + txCnt].NewRow();
                                                                 foreach (XmlNode cNode in fixedItem.ChildNodes)
                                                                 {
                                                                     switch (cNode.Name)
@@ -404,25 +405,24 @@ namespace AlmeTra
                                                                             break;
                                                                     }
                                                                 }
-                                                                PDOContent[k + cnt].Rows.Add(row);
+                                                                PDOContent[k + txCnt].Rows.Add(row);
                                                             }
-                                                            countPDOContentOffset(PDOContent[k + cnt]);
+                                                            countPDOContentOffset(PDOContent[k + txCnt]);
                                                         }
-                        // k starts after the tx block for all slots, so rx positions in PDOContent
-                        // come after every tx table. With 2 slots and 1 tx and 1 rx PDO each, slot
-                        // 0's rx goes to 2 and slot 1's rx goes to 3.
+                        // rxPos is the rx position for this slot, counted like the tx one. It moves
+                        // past every tx table once all slots are read: with 2 slots and 1 tx and 1
+                        // rx PDO each, slot 0's rx goes to 2 and slot 1's rx goes to 3.
                         for (int k = txPDOs.Count*slotList.Count; k < txPDOs.Count*slotList.Count + rxPDOs.Count; k++)
                         {
+                                                            int rxPos = rxCnt + k - txPDOs.Count * slotList.Count;
                                                             XmlElement pdo = tempXmlDoc.CreateElement("RxPdo");
                                                             if (rxPDOs[k-txPDOs.Count*slotList.Count].Attributes["Sm"] != null)
                                                             {
                                                                 pdo.SetAttribute("Sm", rxPDOs[k-txPDOs.Count*slotList.Count].Attributes["Sm"].Value);
-                                                                // Subtracting the tx block and adding cnt gives this
-                                                                // slot's position in rxPDOSM.
-                                                                rxPDOSM[k - txPDOs.Count * slotList.Count + cnt] = int.Parse(rxPDOs[k-txPDOs.Count*slotList.Count].Attributes["Sm"].Value);
+                                                                rxPDOSM[rxPos] = int.Parse(rxPDOs[k-txPDOs.Count*slotList.Count].Attributes["Sm"].Value);
                                                             }
                                                             else
-                                                                rxPDOSM[k - txPDOs.Count * slotList.Count+cnt] = -1;
+                                                                rxPDOSM[rxPos] = -1;
                                                             rxPDOsElement.AppendChild(pdo);
                                                             string sIndex;
                                                             if (rxPDOs[k-txPDOs.Count*slotList.Count]["Index"].Attributes["DependOnSlot"] != null)
@@ -444,21 +444,21 @@ namespace AlmeTra
                                                                 name.InnerText = rxPDOs[k-txPDOs.Count*slotList.Count]["Name"].InnerText;
                                                                 pdo.AppendChild(name);
                                                             }
-                                                            PDOIndex.Add(sIndex, k + cnt);
-                                                            PDOContent[k + cnt] = new DataTable();
-                                                            PDOContent[k + cnt].Columns.Add("Index", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("SubIndex", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("Size", typeof(Int32));
-                                                            PDOContent[k + cnt].Columns.Add("Offset", typeof(Int32));
-                                                            PDOContent[k + cnt].Columns.Add("Name", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("Type", typeof(String));
-                                                            PDOContent[k + cnt].Columns.Add("Default", typeof(String));
+                                                            PDOIndex.Add(sIndex, rxPos);
+                                                            rxContent[rxPos] = new DataTable();
+                                                            rxContent[rxPos].Columns.Add("Index", typeof(String));
+                                                            rxContent[rxPos].Columns.Add("SubIndex", typeof(String));
+                                                            rxContent[rxPos].Columns.Add("Size", typeof(Int32));
+                                                            rxContent[rxPos].Columns.Add("Offset", typeof(Int32));
+                                                            rxContent[rxPos].Columns.Add("Name", typeof(String));
+                                                            rxContent[rxPos].Columns.Add("Type", typeof(String));
+                                                            rxContent[rxPos].Columns.Add("Default", typeof(String));
                                                             XmlNodeList fixedPDOList = rxPDOs[k-txPDOs.Count*slotList.Count].SelectNodes("Entry");
                                                             foreach (XmlNode fixedItem in fixedPDOList)
                                                             {
                                                                 XmlElement entry = tempXmlDoc.CreateElement("Entry");
                                                                 pdo.AppendChild(entry);
-                                                                DataRow row = PDOContent[k + cnt].NewRow();
+                                                                DataRow row = rxContent[rxPos].NewRow();
                                                                 foreach (XmlNode cNode in fixedItem.ChildNodes)
                                                                 {
                                                                     switch (cNode.Name)
@@ -504,14 +504,16 @@ namespace AlmeTra
                                                                             break;
                                                                     }
                                                                 }
-                                                                PDOContent[k + cnt].Rows.Add(row);
+                                                                rxContent[rxPos].Rows.Add(row);
                                                             }
                                                             // Offsets are recomputed after every entry row has
                                                             // been added.
-                                                            countPDOContentOffset(PDOContent[k + cnt]);
+                                                            countPDOContentOffset(rxContent[rxPos]);
                         }
                                                         //cnt 表示从机模块的个数，每个循环结束增1
                         cnt++;
+                        txCnt += txPDOs.Count;
+                        rxCnt += rxPDOs.Count;
                                                     }
                                                 }
                                             }
@@ -526,6 +528,9 @@ namespace AlmeTra
                     // children carry the slot-adjusted indices.
                     txPDOs = tempXmlDoc.SelectNodes("Pdos/TxPdos/TxPdo");
                     rxPDOs = tempXmlDoc.SelectNodes("Pdos/RxPdos/RxPdo");
+                    foreach (XmlNode pdo in rxPDOs)
+                        PDOIndex[pdo["Index"].InnerText] += txCnt;
+                    PDOContent = PDOContent.Concat(rxContent).ToArray();
                 }
 
             }
@@ -543,8 +548,8 @@ namespace AlmeTra
             String tempName = "0";
             String tempType = "0";
             bool found = false;
-            // PDOContent must not be null. A device with neither PDOs nor a matching slot module
-            // leaves it null, and this loop then throws.
+            // A device with neither PDOs nor a matching slot module has no tables, and the search
+            // goes on to the dictionary.
             for (int n = 0; n < PDOContent.Length; n++)
             {
                 for (int i = 0; i < PDOContent[n].Rows.Count; i++)
