@@ -9,7 +9,7 @@ namespace AlmeTra.Tests
 {
     public class XmlGeneratorTests
     {
-        static XmlDocument Generate()
+        static XmlDocument Generate(bool apart = false)
         {
             soemLib.ec_slavet drive = Esi.Eeprom(0x1DD, 0x10305070);
             drive.SM[0] = new soemLib.ec_smt { StartAddr = 0x1000, SMlength = 128, SMflags = 0x10026 };
@@ -24,7 +24,13 @@ namespace AlmeTra.Tests
             coupler.SM[1] = new soemLib.ec_smt { StartAddr = 0x1000, SMflags = 0x10000 };
             coupler.FMMU0func = 1; coupler.FMMU1func = 2;
             coupler.activeports = 1;
+            if (apart)
+            {
+                drive.eep_man = 0x2;
+                coupler.blockLRW = 1;
+            }
             List<SlaveInfo> slaves = new List<SlaveInfo> { Esi.Slave("#x10305070", drive), Esi.Slave("#x2000", coupler) };
+            slaves[1].UseLrdLwr = apart;
             slaves.ForEach(s => s.countSendRecvLength());
             string path = Path.Combine(Esi.Dir, "eni-test.xml");
             XmlGenerator.generateENI(slaves, new ENIInfo { masterMac = "00E04C680001", ENIPath = path });
@@ -79,6 +85,11 @@ namespace AlmeTra.Tests
             Assert.Equal(new[] { "0", "16", "80", "88" }, Texts(config, "ProcessImage/Inputs/Variable/BitOffs"));
             Assert.Equal(new[] { "0", "16", "48", "80", "96" }, Texts(config, "ProcessImage/Outputs/Variable/BitOffs"));
             Assert.Equal(new[] { "UINT", "DINT", "DINT", "UINT", "UINT" }, Texts(config, "ProcessImage/Outputs/Variable/DataType"));
+
+            // The coupler split into a write and a read command, the drive as a vendor-specific device in two more.
+            XmlNode[] cmds = Generate(true).SelectNodes("EtherCATConfig/Config/Cyclic/Frame/Cmd[Addr >= 268435456]").Cast<XmlNode>().ToArray();
+            Assert.Equal(new[] { "11 268435456 4", "10 268437504 2", "11 268439552 10", "10 268441600 6" },
+                cmds.Select(c => c["Cmd"].InnerText + " " + c["Addr"].InnerText + " " + c["DataLength"].InnerText));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace AlmeTra
         /// Per-device slot produced by setFMMUMap. Index i holds a device's own process-data
         /// addresses; index iFMMU_M, which counts cyclic commands, holds the
         /// cmdType/cmdLength/cmdCount of the i-th cyclic command, so the two uses share one array
-        /// of slaves.Count + 1 entries.
+        /// of slaves.Count + 2 entries.
         /// </summary>
         private struct mailboxAddr
         {
@@ -43,7 +43,7 @@ namespace AlmeTra
         /// </summary>
         private static XmlGenerator.mailboxAddr[] setFMMUMap(List<SlaveInfo> slaves)
         {
-            mailboxAddr[] aMailboxAddr = new mailboxAddr[slaves.Count + 1];
+            mailboxAddr[] aMailboxAddr = new mailboxAddr[slaves.Count + 2];
             bool[] isUsed = new bool[slaves.Count];
             bool hasFMMU = false;
             int addr_in_m = 0x250; // byte level
@@ -181,8 +181,8 @@ namespace AlmeTra
                     // Outputs go into window iFMMU_M and inputs into window iFMMU_M + 1, each from
                     // its own running byte offset.
                     aMailboxAddr[i].fmmuoutputAddr = fmmuStartDefault + (UInt32)0x800 * (UInt32)iFMMU_M + in_pdo_addr;
-                    // This is why aMailboxAddr needs slaves.Count + 1 entries. The read command of
-                    // this pass can use index iFMMU_M + 1.
+                    // The read command of this pass uses index iFMMU_M + 1, up to 4 when every pass
+                    // is used. This is why aMailboxAddr needs slaves.Count + 2 entries.
                     aMailboxAddr[i].fmmuinputAddr = fmmuStartDefault + (UInt32)0x800 * (UInt32)(iFMMU_M + 1) + out_pdo_addr;
                     aMailboxAddr[i].WcState = lrdlwr.ToString();
                     send_addr += slaves[i].sendLength;
@@ -1938,7 +1938,7 @@ namespace AlmeTra
                 {
                     subElementName = new string[] { "PotentialReferenceClock", "ReferenceClock", "CycleTime0", "CycleTime1", "ShiftTime" };
                     subSlave.AppendChild(elementGenerator(doc, "DC", subElementName,
-                            new string[] { "0", i == dcRefClockPotential ? "1" : "0", slaves[i].DCCycleTime_ns, "0", "0" }, 0, null));
+                            new string[] { "1", i == dcRefClockPotential ? "1" : "0", slaves[i].DCCycleTime_ns, "0", "0" }, 0, null));
                 }
             }
 
