@@ -3,7 +3,7 @@ using System;
 namespace AlmeTra.Tests
 {
     /// <summary>
-    /// The host's part for 001_part's handlers, as the example does it: a hex editor dialog with
+    /// The host's part for the UI's handlers, as the example does it: a hex editor dialog with
     /// 64 bytes (values 0 to 63), 16 a row and 2 rows in view, 8 x 16 pixel characters, the hex
     /// column from pixel 48 and the text column from 432.
     /// </summary>

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Does the host's part for 001_part's handlers, on the Win32/MFC stand-in: creates a hex editor
+/// Does the host's part for the UI's handlers, on the Win32/MFC stand-in: creates a hex editor
 /// dialog, a tab control, the main dialog and an about box, sends what a user's actions send
 /// through the message maps, and prints one line of state after each.
 /// </summary>
