@@ -49,15 +49,15 @@ internal partial class Module1
 
     internal static unsafe void azh(CZentaNexDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
 
         if (*(int*)((byte*)a + 150576) != 0)
         {
-            bka((CWnd*)((byte*)a + 150984), 1);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 150984), 1);
         }
         else
         {
-            bka((CWnd*)((byte*)a + 150984), 0);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 150984), 0);
         }
     }
 
@@ -67,7 +67,7 @@ internal partial class Module1
 
     internal static unsafe void azq(CZentaNexDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
 
         // BM_GETCHECK returns 0, 1 or 2, and that value is passed on unchanged as the pin setting.
         int currentSel = SendMessageW(*(int*)((byte*)a + 151016), 240u, 0u, 0);
@@ -77,7 +77,7 @@ internal partial class Module1
 
     internal static unsafe void azr(CAboutDlg* a)
     {
-        bne((CDialog*)a);
+        CDialog_OnOK((CDialog*)a);
     }
 
     internal static unsafe void azu(CAboutDlg* a)
@@ -86,24 +86,24 @@ internal partial class Module1
 
     internal static unsafe void azw(CZentaNexDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
 
         // BM_SETCHECK checks the first button and clears the second, so the pair stays exclusive.
         // azx does the reverse.
         SendMessageW(*(int*)((byte*)a + 151272), 241u, 1u, 0);
         SendMessageW(*(int*)((byte*)a + 151400), 241u, 0u, 0);
 
-        bkm((CWnd*)a, 0);
+        CWnd_UpdateData((CWnd*)a, 0);
     }
 
     internal static unsafe void azx(CZentaNexDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
 
         SendMessageW(*(int*)((byte*)a + 151272), 241u, 0u, 0);
         SendMessageW(*(int*)((byte*)a + 151400), 241u, 1u, 0);
 
-        bkm((CWnd*)a, 0);
+        CWnd_UpdateData((CWnd*)a, 0);
     }
 
     internal static unsafe void azy(CAboutDlg* a)
@@ -120,7 +120,7 @@ internal partial class Module1
 
         resourceId = (ushort)nIDResource;
 
-        return bnm((CGdiObject*)a, (void*)LoadBitmapW(AfxFindResourceHandle(resourceId, 2), resourceId));
+        return CGdiObject_Attach((CGdiObject*)a, (void*)LoadBitmapW(AfxFindResourceHandle(resourceId, 2), resourceId));
     }
 
     internal static unsafe AFX_MSGMAP* bai(CHexEdit* a)
@@ -158,12 +158,12 @@ internal partial class Module1
     {
         DestroyCaret();
 
-        bls((CWnd*)a);
+        CWnd_Default((CWnd*)a);
     }
 
     internal static unsafe void ban(CHexEdit* a, uint nType, int cx, int cy)
     {
-        bls((CWnd*)a);
+        CWnd_Default((CWnd*)a);
     }
 
     /// <summary>
@@ -286,14 +286,14 @@ internal partial class Module1
     {
         *(int*)((byte*)cs + 32) = *(int*)((byte*)cs + 32) | 3145728;
 
-        return bom((CWnd*)a, cs);
+        return CWnd_PreCreateWindow((CWnd*)a, cs);
     }
 
     internal static unsafe int bas(CHexEdit* a, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
     {
         void* font;
 
-        int ret = bol((CWnd*)a, lpszClassName, lpszWindowName, dwStyle | 3145728u, rect, pParentWnd, nID, pContext);
+        int ret = CWnd_Create((CWnd*)a, lpszClassName, lpszWindowName, dwStyle | 3145728u, rect, pParentWnd, nID, pContext);
         if (ret != 0)
         {
             CFont* halfHeightFont = (CFont*)((byte*)a + 188);
@@ -514,7 +514,7 @@ internal partial class Module1
             ReleaseCapture();
         }
 
-        bls((CWnd*)a);
+        CWnd_Default((CWnd*)a);
     }
 
     /// <summary>
@@ -1173,7 +1173,7 @@ internal partial class Module1
 
     internal static unsafe void bbv(COleDataObject* a)
     {
-        bnx(a);
+        COleDataObject_Release(a);
     }
 
     /// <summary>
@@ -1185,12 +1185,12 @@ internal partial class Module1
 
         resourceId = (ushort)nIDResource;
 
-        return bnz(a, LoadMenuW(AfxFindResourceHandle(resourceId, 4), resourceId));
+        return CMenu_Attach(a, LoadMenuW(AfxFindResourceHandle(resourceId, 4), resourceId));
     }
 
     internal static unsafe CRuntimeClass* bbz()
     {
-        return bla();
+        return CDialog_GetThisClass();
     }
 
     internal static unsafe void bce(CHexEditDlg* a, CDataExchange* pDX)
@@ -1212,7 +1212,7 @@ internal partial class Module1
         DDX_Check(pDX, 1036, (int*)((byte*)a + 1256));
         DDX_Control(pDX, 1038, (CWnd*)((byte*)a + 1264));
         DDX_Control(pDX, 1040, (CWnd*)((byte*)a + 1392));
-        DDX_Text(pDX, 1041, (ATL.bc*)((byte*)a + 1520));
+        DDX_Text(pDX, 1041, (ATL.CStringT*)((byte*)a + 1520));
         DDX_Control(pDX, 1027, (CWnd*)((byte*)a + 1528));
         // ID 1036 is bound twice: as a check value at 1256 and as a control at 1656.
         DDX_Control(pDX, 1036, (CWnd*)((byte*)a + 1656));
@@ -1261,17 +1261,17 @@ internal partial class Module1
         bav((CHexEdit*)((byte*)a + 336), newBpr);
         RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
 
-        bmo((CWnd*)a, nSBCode, nPos, pScrollBar);
+        CWnd_OnHScroll((CWnd*)a, nSBCode, nPos, pScrollBar);
     }
 
     internal static unsafe HICON__* bck(CHexEditDlg* a)
     {
-        return bls((CWnd*)a);
+        return CWnd_Default((CWnd*)a);
     }
 
     internal static unsafe void bcl(CHexEditDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
         bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
@@ -1280,7 +1280,7 @@ internal partial class Module1
 
     internal static unsafe void bcm(CHexEditDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
         bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
@@ -1289,7 +1289,7 @@ internal partial class Module1
 
     internal static unsafe void bcn(CHexEditDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
         bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
@@ -1298,7 +1298,7 @@ internal partial class Module1
 
     internal static unsafe void bco(CHexEditDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
         bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
@@ -1307,40 +1307,40 @@ internal partial class Module1
 
     internal static unsafe void bcp(CHexEditDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
 
         // Radio index 1 enables only 872. Other indices enable 1656 and 592, and enable 1000 and
         // 1128 only when check 1256 is set.
         if (*(int*)((byte*)a + 584) == 1)
         {
-            bka((CWnd*)((byte*)a + 872), 1);
-            bka((CWnd*)((byte*)a + 1656), 0);
-            bka((CWnd*)((byte*)a + 592), 0);
-            bka((CWnd*)((byte*)a + 1000), 0);
-            bka((CWnd*)((byte*)a + 1128), 0);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 872), 1);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 1656), 0);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 592), 0);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 1000), 0);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 1128), 0);
         }
         else
         {
-            bka((CWnd*)((byte*)a + 872), 0);
-            bka((CWnd*)((byte*)a + 1656), 1);
-            bka((CWnd*)((byte*)a + 592), 1);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 872), 0);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 1656), 1);
+            CWnd_EnableWindow((CWnd*)((byte*)a + 592), 1);
 
             if (*(int*)((byte*)a + 1256) != 0)
             {
-                bka((CWnd*)((byte*)a + 1000), 1);
-                bka((CWnd*)((byte*)a + 1128), 1);
+                CWnd_EnableWindow((CWnd*)((byte*)a + 1000), 1);
+                CWnd_EnableWindow((CWnd*)((byte*)a + 1128), 1);
             }
         }
 
-        bkm((CWnd*)a, 0);
+        CWnd_UpdateData((CWnd*)a, 0);
     }
 
     internal static unsafe void bcv(CHexEditDlg* a)
     {
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
 
-        bka((CWnd*)((byte*)a + 1000), *(int*)((byte*)a + 1256));
-        bka((CWnd*)((byte*)a + 1128), *(int*)((byte*)a + 1256));
+        CWnd_EnableWindow((CWnd*)((byte*)a + 1000), *(int*)((byte*)a + 1256));
+        CWnd_EnableWindow((CWnd*)((byte*)a + 1128), *(int*)((byte*)a + 1256));
     }
 
     /// <summary>
@@ -1355,7 +1355,7 @@ internal partial class Module1
     {
         HWND__* comboWnd;
 
-        bkm((CWnd*)a, 1);
+        CWnd_UpdateData((CWnd*)a, 1);
 
         comboWnd = (HWND__*)*(int*)((byte*)a + 624);
         // CB_GETCURSEL returns -1 when nothing is selected, which the byte cast turns into 255.
@@ -1392,7 +1392,7 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* bds()
     {
-        return bpa();
+        return CTabCtrl_GetThisClass();
     }
 
     internal static unsafe AFX_MSGMAP* bdx(CMyTabCtrl* a)
@@ -1421,7 +1421,7 @@ internal partial class Module1
 
     internal static unsafe void beh(CMyTabCtrl* a, uint nFlags, CPoint point)
     {
-        bls((CWnd*)a);
+        CWnd_Default((CWnd*)a);
 
         HWND__* tabWnd = (HWND__*)*(int*)((byte*)a + 32);
         // TCM_GETCURFOCUS returns the index of the tab that has the focus.
@@ -1454,7 +1454,7 @@ internal partial class Module1
 
     internal static unsafe HBRUSH__* bek(CMyTabCtrl* a, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
-        HBRUSH__* result = bop((CWnd*)a, pDC, pWnd, nCtlColor);
+        HBRUSH__* result = CWnd_OnCtlColor((CWnd*)a, pDC, pWnd, nCtlColor);
 
         // Only static controls (CTLCOLOR_STATIC) get a transparent background and the brush at
         // 128, and only while 132 is set.
@@ -1522,7 +1522,7 @@ internal partial class Module1
             PostMessageW(*(int*)((byte*)a + 32), 1524u, (uint)(*(int*)pMsg), 0);
         }
 
-        return boz((CWnd*)a, pMsg);
+        return CWnd_PreTranslateMessage((CWnd*)a, pMsg);
     }
 
     internal static unsafe int bep(CWnd* a, CDC* pDC)
@@ -1532,7 +1532,7 @@ internal partial class Module1
 
     internal static unsafe CDC* beq(CWnd* a)
     {
-        return boh(GetDC(*(int*)((byte*)a + 32)));
+        return CDC_FromHandle(GetDC(*(int*)((byte*)a + 32)));
     }
 
     internal static unsafe void bes(CSimpleTreeCtrl.TreeCtrlItem* a)

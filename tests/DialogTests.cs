@@ -57,7 +57,7 @@ namespace AlmeTra.Tests
         static CMyTabCtrl* Tab()
         {
             CMyTabCtrl* tab = Module1.AfxNew<CMyTabCtrl>(CMyTabCtrl.Vtbl);
-            Module1.bol((CWnd*)tab, null, null, 0u, null, null, 0u, null);
+            Module1.CWnd_Create((CWnd*)tab, null, null, 0u, null, null, 0u, null);
             return tab;
         }
 
@@ -139,7 +139,7 @@ namespace AlmeTra.Tests
         public void MainDialogButtonsAndConfigPin()
         {
             CZentaNexDlg* main = Module1.AfxNew<CZentaNexDlg>(null);
-            Module1.bol((CWnd*)main, null, null, 0u, null, null, 0u, null);
+            Module1.CWnd_Create((CWnd*)main, null, null, 0u, null, null, 0u, null);
             int pin = F(main, 151016) = Module1.GetDlgItem(Hwnd(main), 1001);
             int first = F(main, 151272) = Module1.GetDlgItem(Hwnd(main), 1002);
             int second = F(main, 151400) = Module1.GetDlgItem(Hwnd(main), 1003);
@@ -161,7 +161,7 @@ namespace AlmeTra.Tests
             Assert.Equal(1, Module1.IsWindowEnabled(pin));
 
             CAboutDlg* about = Module1.AfxNew<CAboutDlg>(null);
-            Module1.bol((CWnd*)about, null, null, 0u, null, null, 0u, null);
+            Module1.CWnd_Create((CWnd*)about, null, null, 0u, null, null, 0u, null);
             Module1.azr(about);
             Assert.Contains("ended [#" + Hwnd(about) + "=1]", Module1.AfxHostState());
         }

@@ -24,7 +24,7 @@ namespace AlmeTra.Tests
             CHexEditDlg* dlg = Module1.AfxNew<CHexEditDlg>(CHexEditDlg.Vtbl);
             CHexEdit* hex = (CHexEdit*)((byte*)dlg + 336);
             *(CWndVtbl**)hex = CHexEdit.Vtbl;
-            Module1.bol((CWnd*)dlg, null, null, 0u, null, null, 0u, null);
+            Module1.CWnd_Create((CWnd*)dlg, null, null, 0u, null, null, 0u, null);
             Module1.bas(hex, null, null, 0u, null, (CWnd*)dlg, 1019u, null);
             int hData = Module1.LocalAlloc(0u, 64u);
             byte* data = (byte*)Module1.LocalLock(hData);
@@ -40,7 +40,7 @@ namespace AlmeTra.Tests
             F(hex, 200) = 8;
             F(hex, 208) = 48;
             F(hex, 212) = 432;
-            Module1.bkm((CWnd*)dlg, 0);
+            Module1.CWnd_UpdateData((CWnd*)dlg, 0);
             return dlg;
         }
 

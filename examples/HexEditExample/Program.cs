@@ -38,9 +38,9 @@ internal static unsafe class Program
         CHexEditDlg* dlg = Module1.AfxNew<CHexEditDlg>(CHexEditDlg.Vtbl);
         hex = (CHexEdit*)((byte*)dlg + 336);
         *(CWndVtbl**)hex = CHexEdit.Vtbl;
-        Module1.bol((CWnd*)dlg, null, null, 0u, null, null, 0u, null);
+        Module1.CWnd_Create((CWnd*)dlg, null, null, 0u, null, null, 0u, null);
         int hDlg = *(int*)((byte*)dlg + 32);
-        Module1.bnm((CGdiObject*)((byte*)hex + 188), (void*)Module1.GetStockObject(17));
+        Module1.CGdiObject_Attach((CGdiObject*)((byte*)hex + 188), (void*)Module1.GetStockObject(17));
         tagRECT rect = new tagRECT { right = 560, bottom = 32 };
         Module1.bas(hex, null, null, 0x50000000u, &rect, (CWnd*)dlg, 1019u, null);
         int hHex = *(int*)((byte*)hex + 32);
@@ -63,7 +63,7 @@ internal static unsafe class Program
         *(int*)(h + 208) = 48;
         *(int*)(h + 212) = 432;
         *(int*)((byte*)dlg + 568) = *(int*)((byte*)dlg + 572) = *(int*)((byte*)dlg + 576) = 1;
-        Module1.bkm((CWnd*)dlg, 0);
+        Module1.CWnd_UpdateData((CWnd*)dlg, 0);
         Console.WriteLine("hex editor {0} in dialog {1}, font {2}", hHex, hDlg, Module1.SendMessageW(hHex, 49u, 0u, 0));
         Step("data exchange into the controls");
 
@@ -127,7 +127,7 @@ internal static unsafe class Program
         // A tab control: a click selects the tab that has the focus, and so does its own
         // selection change notification.
         CMyTabCtrl* tab = Module1.AfxNew<CMyTabCtrl>(CMyTabCtrl.Vtbl);
-        Module1.bol((CWnd*)tab, null, null, 0u, null, null, 0u, null);
+        Module1.CWnd_Create((CWnd*)tab, null, null, 0u, null, null, 0u, null);
         int hTab = *(int*)((byte*)tab + 32);
         Module1.SendMessageW(hTab, 4912u, 2u, 0);
         Module1.SendMessageW(hTab, 513u, 0u, 10 << 16 | 100);
@@ -141,7 +141,7 @@ internal static unsafe class Program
 
         // The main dialog: its config-pin check box and radio pair, with handles the host gives.
         CZentaNexDlg* main = Module1.AfxNew<CZentaNexDlg>(null);
-        Module1.bol((CWnd*)main, null, null, 0u, null, null, 0u, null);
+        Module1.CWnd_Create((CWnd*)main, null, null, 0u, null, null, 0u, null);
         int hMain = *(int*)((byte*)main + 32);
         *(int*)((byte*)main + 151016) = Module1.GetDlgItem(hMain, 1001);
         *(int*)((byte*)main + 151272) = Module1.GetDlgItem(hMain, 1002);
@@ -153,14 +153,14 @@ internal static unsafe class Program
         Module1.SendMessageW(*(int*)((byte*)main + 151016), 241u, 1u, 0);
         Module1.azq(main);
         Step("main dialog: config pin checked (azq)");
-        Module1.bka((CWnd*)((byte*)main + 150984), 0);
+        Module1.CWnd_EnableWindow((CWnd*)((byte*)main + 150984), 0);
         Step("main dialog: config pin disabled");
         Module1.azh(main);
         Step("main dialog: azh");
 
         // The about box, ended by its OK button (azr).
         CAboutDlg* about = Module1.AfxNew<CAboutDlg>(null);
-        Module1.bol((CWnd*)about, null, null, 0u, null, null, 0u, null);
+        Module1.CWnd_Create((CWnd*)about, null, null, 0u, null, null, 0u, null);
         Module1.azr(about);
         Step("about box " + *(int*)((byte*)about + 32) + ": OK (azr)");
         return 0;

@@ -226,7 +226,7 @@ namespace ATL
     /// A string (CString): the handle of its text, kept by the host.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct bc
+    internal struct CStringT
     {
         internal int handle;
     }

@@ -172,7 +172,7 @@ internal unsafe partial class Module1
                 ((delegate*<CWnd*, uint, CPoint, void>)f)(obj, (uint)wParam, new CPoint { x = (short)lo, y = (short)hi });
                 return 0;
             case AfxSig.EraseBkgnd:
-                return ((delegate*<CWnd*, CDC*, int>)f)(obj, boh((int)wParam));
+                return ((delegate*<CWnd*, CDC*, int>)f)(obj, CDC_FromHandle((int)wParam));
             case AfxSig.DlgCode:
                 return ((delegate*<CWnd*, uint>)f)(obj);
             case AfxSig.Focus:
@@ -188,7 +188,7 @@ internal unsafe partial class Module1
                 ((delegate*<CWnd*, tagNMHDR*, int*, void>)f)(obj, (tagNMHDR*)lParam, &result);
                 return result;
             case AfxSig.CtlColor:
-                return (long)((delegate*<CWnd*, CDC*, CWnd*, uint, HBRUSH__*>)f)(obj, boh((int)wParam), ObjectOf((int)lParam), message - 0x132u);
+                return (long)((delegate*<CWnd*, CDC*, CWnd*, uint, HBRUSH__*>)f)(obj, CDC_FromHandle((int)wParam), ObjectOf((int)lParam), message - 0x132u);
             }
             return 0;
         }
@@ -502,7 +502,7 @@ internal unsafe partial class Module1
     /// The dialog's data exchange through its own exchange routine: 1 controls into fields, 0
     /// fields into controls.
     /// </summary>
-    internal static int bkm(CWnd* a, int bSaveAndValidate)
+    internal static int CWnd_UpdateData(CWnd* a, int bSaveAndValidate)
     {
         CWndVtbl* vtbl = VtblOf(a);
         if (vtbl != null && vtbl->pfnDoDataExchange != null)
@@ -516,7 +516,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Enables or disables the window.
     /// </summary>
-    internal static int bka(CWnd* a, int bEnable)
+    internal static int CWnd_EnableWindow(CWnd* a, int bEnable)
     {
         return EnableWindow(*(int*)((byte*)a + 32), bEnable);
     }
@@ -524,7 +524,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The default processing of the message being handled.
     /// </summary>
-    internal static HICON__* bls(CWnd* a)
+    internal static HICON__* CWnd_Default(CWnd* a)
     {
         if (currentMessages.Count == 0)
             return null;
@@ -535,7 +535,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Ends the dialog with OK (1).
     /// </summary>
-    internal static void bne(CDialog* a)
+    internal static void CDialog_OnOK(CDialog* a)
     {
         WindowOf(*(int*)((byte*)a + 32)).endCode = 1;
     }
@@ -543,7 +543,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Attaches a handle to a GDI object.
     /// </summary>
-    internal static int bnm(CGdiObject* a, void* hObject)
+    internal static int CGdiObject_Attach(CGdiObject* a, void* hObject)
     {
         *(int*)((byte*)a + 4) = (int)hObject;
         return hObject != null ? 1 : 0;
@@ -552,7 +552,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Attaches a handle to a menu.
     /// </summary>
-    internal static int bnz(CMenu* a, int hMenu)
+    internal static int CMenu_Attach(CMenu* a, int hMenu)
     {
         *(int*)((byte*)a + 4) = hMenu;
         return hMenu != 0 ? 1 : 0;
@@ -561,22 +561,22 @@ internal unsafe partial class Module1
     /// <summary>
     /// The default step before a window is created: nothing to change.
     /// </summary>
-    internal static int bom(CWnd* a, tagCREATESTRUCTW* cs)
+    internal static int CWnd_PreCreateWindow(CWnd* a, tagCREATESTRUCTW* cs)
     {
         return 1;
     }
 
     /// <summary>
-    /// Creates the window: the class's step before creation (or bom), then a handle at +32, as a
-    /// child with nID where there is a parent.
+    /// Creates the window: the class's step before creation (or CWnd_PreCreateWindow), then a
+    /// handle at +32, as a child with nID where there is a parent.
     /// </summary>
-    internal static int bol(CWnd* a, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
+    internal static int CWnd_Create(CWnd* a, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
     {
         tagCREATESTRUCTW cs = new tagCREATESTRUCTW { style = (int)dwStyle, hwndParent = pParentWnd == null ? 0 : *(int*)((byte*)pParentWnd + 32) };
         CWndVtbl* vtbl = VtblOf(a);
         int ok = vtbl != null && vtbl->pfnPreCreateWindow != null
             ? ((delegate*<CWnd*, tagCREATESTRUCTW*, int>)vtbl->pfnPreCreateWindow)(a, &cs)
-            : bom(a, &cs);
+            : CWnd_PreCreateWindow(a, &cs);
         if (ok == 0)
             return 0;
         int hwnd = cs.hwndParent != 0 ? GetDlgItem(cs.hwndParent, (int)nID) : NewHandle();
@@ -590,15 +590,15 @@ internal unsafe partial class Module1
     /// <summary>
     /// The default scroll processing.
     /// </summary>
-    internal static void bmo(CWnd* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
+    internal static void CWnd_OnHScroll(CWnd* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
     {
-        bls(a);
+        CWnd_Default(a);
     }
 
     /// <summary>
     /// Releases the data object.
     /// </summary>
-    internal static void bnx(COleDataObject* a)
+    internal static void COleDataObject_Release(COleDataObject* a)
     {
         a->dataObject = null;
         a->autoRelease = 0;
@@ -607,7 +607,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The default control-colour brush.
     /// </summary>
-    internal static HBRUSH__* bop(CWnd* a, CDC* pDC, CWnd* pWnd, uint nCtlColor)
+    internal static HBRUSH__* CWnd_OnCtlColor(CWnd* a, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
         return (HBRUSH__*)GetStockObject(0);
     }
@@ -615,7 +615,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The default message pre-translation: not handled.
     /// </summary>
-    internal static int boz(CWnd* a, tagMSG* pMsg)
+    internal static int CWnd_PreTranslateMessage(CWnd* a, tagMSG* pMsg)
     {
         return 0;
     }
@@ -623,7 +623,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The CDC object of a DC handle.
     /// </summary>
-    internal static CDC* boh(int hDC)
+    internal static CDC* CDC_FromHandle(int hDC)
     {
         IntPtr p;
         if (!deviceContexts.TryGetValue(hDC, out p))
@@ -652,7 +652,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The record of the dialog class.
     /// </summary>
-    internal static CRuntimeClass* bla()
+    internal static CRuntimeClass* CDialog_GetThisClass()
     {
         return dialogClass != null ? dialogClass : (dialogClass = RuntimeClass("CDialog", sizeof(CDialog)));
     }
@@ -660,7 +660,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The record of the tab control class.
     /// </summary>
-    internal static CRuntimeClass* bpa()
+    internal static CRuntimeClass* CTabCtrl_GetThisClass()
     {
         return tabCtrlClass != null ? tabCtrlClass : (tabCtrlClass = RuntimeClass("CTabCtrl", sizeof(CWnd)));
     }
@@ -719,7 +719,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void DDX_Text(CDataExchange* pDX, int nIDC, ATL.bc* value)
+    internal static void DDX_Text(CDataExchange* pDX, int nIDC, ATL.CStringT* value)
     {
         Window w = windows[DlgItem(pDX, nIDC)];
         if (pDX->m_bSaveAndValidate == 0)
