@@ -22,8 +22,8 @@ internal unsafe struct CHexEdit
     }
 
     internal static readonly CWndVtbl* Vtbl = Module1.AfxVtbl(null,
-        (void*)(delegate*<CHexEdit*, AFX_MSGMAP*>)&Module1.bai,
-        (void*)(delegate*<CHexEdit*, tagCREATESTRUCTW*, int>)&Module1.bar);
+        (void*)(delegate*<CHexEdit*, AFX_MSGMAP*>)&Module1.CHexEdit_GetMessageMap,
+        (void*)(delegate*<CHexEdit*, tagCREATESTRUCTW*, int>)&Module1.CHexEdit_PreCreateWindow);
 
     private fixed byte layout[232];
 }

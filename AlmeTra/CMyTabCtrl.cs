@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 internal unsafe struct CMyTabCtrl
 {
     internal static readonly CWndVtbl* Vtbl = Module1.AfxVtbl(null,
-        (void*)(delegate*<CMyTabCtrl*, AFX_MSGMAP*>)&Module1.bdx, null);
+        (void*)(delegate*<CMyTabCtrl*, AFX_MSGMAP*>)&Module1.CMyTabCtrl_GetMessageMap, null);
 
     private fixed byte layout[180];
 }

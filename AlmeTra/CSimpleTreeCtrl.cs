@@ -7,7 +7,8 @@ using System.Runtime.InteropServices;
 internal unsafe struct CSimpleTreeCtrl
 {
     /// <summary>
-    /// An item of the tree: its children are a vector of 4-byte entries from 20 to 24 (bfc).
+    /// An item of the tree: its children are a vector of 4-byte entries from 20 to 24
+    /// (TreeCtrlItem_GetChildCount).
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 28)]
     internal unsafe struct TreeCtrlItem

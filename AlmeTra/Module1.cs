@@ -8,7 +8,7 @@ internal partial class Module1
     /// all earlier PDOs (read from offset 44) plus u8TblIdx. Example: counts 3 and 2, u8PdoIdx 2,
     /// u8TblIdx 1 give slot 6, bytes 100-103.
     /// </summary>
-    internal static unsafe int azg(CZentaNexDlg* a, pdo_config_t* pConfig, byte u8PdoIdx, byte u8TblIdx, ushort u16Idx, byte u8SubIdx, byte u8BitSize)
+    internal static unsafe int CZentaNexDlg_SetPdoTableEntry(CZentaNexDlg* a, pdo_config_t* pConfig, byte u8PdoIdx, byte u8TblIdx, ushort u16Idx, byte u8SubIdx, byte u8BitSize)
     {
         int item;
         pdo_config_t* ptr;
@@ -47,7 +47,7 @@ internal partial class Module1
         return 1;
     }
 
-    internal static unsafe void azh(CZentaNexDlg* a)
+    internal static unsafe void CZentaNexDlg_UpdateConfigPinState(CZentaNexDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
 
@@ -65,7 +65,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void azq(CZentaNexDlg* a)
+    internal static unsafe void CZentaNexDlg_OnConfigPinClicked(CZentaNexDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
 
@@ -75,7 +75,7 @@ internal partial class Module1
         AX9_SetConfigPin((uint)currentSel);
     }
 
-    internal static unsafe void azr(CAboutDlg* a)
+    internal static unsafe void CAboutDlg_OnOK(CAboutDlg* a)
     {
         CDialog_OnOK((CDialog*)a);
     }
@@ -84,19 +84,19 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void azw(CZentaNexDlg* a)
+    internal static unsafe void CZentaNexDlg_OnFirstRadio(CZentaNexDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
 
         // BM_SETCHECK checks the first button and clears the second, so the pair stays exclusive.
-        // azx does the reverse.
+        // CZentaNexDlg_OnSecondRadio does the reverse.
         SendMessageW(*(int*)((byte*)a + 151272), 241u, 1u, 0);
         SendMessageW(*(int*)((byte*)a + 151400), 241u, 0u, 0);
 
         CWnd_UpdateData((CWnd*)a, 0);
     }
 
-    internal static unsafe void azx(CZentaNexDlg* a)
+    internal static unsafe void CZentaNexDlg_OnSecondRadio(CZentaNexDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
 
@@ -114,7 +114,7 @@ internal partial class Module1
     /// The ID is cut to 16 bits because resource IDs are passed as a low-word value. Type 2 is
     /// RT_BITMAP.
     /// </summary>
-    internal static unsafe int bac(CBitmap* a, uint nIDResource)
+    internal static unsafe int CBitmap_LoadBitmap(CBitmap* a, uint nIDResource)
     {
         ushort resourceId;
 
@@ -123,9 +123,9 @@ internal partial class Module1
         return CGdiObject_Attach((CGdiObject*)a, (void*)LoadBitmapW(AfxFindResourceHandle(resourceId, 2), resourceId));
     }
 
-    internal static unsafe AFX_MSGMAP* bai(CHexEdit* a)
+    internal static unsafe AFX_MSGMAP* CHexEdit_GetMessageMap(CHexEdit* a)
     {
-        return baj();
+        return CHexEdit_GetThisMessageMap();
     }
 
     private static unsafe AFX_MSGMAP* hexEditMap;
@@ -134,34 +134,34 @@ internal partial class Module1
     /// The hex editor's message map: key down, vertical and horizontal scroll, the left button
     /// down and up, mouse move, erase background, dialog code, kill focus and size.
     /// </summary>
-    internal static unsafe AFX_MSGMAP* baj()
+    internal static unsafe AFX_MSGMAP* CHexEdit_GetThisMessageMap()
     {
         if (hexEditMap == null)
         {
             hexEditMap = AfxMessageMap(
-                new AFX_MSGMAP_ENTRY(256u, 0u, 0u, 0u, AfxSig.Key, (void*)(delegate*<CHexEdit*, uint, uint, uint, void>)&bbf),
-                new AFX_MSGMAP_ENTRY(277u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEdit*, uint, uint, CScrollBar*, void>)&bao),
-                new AFX_MSGMAP_ENTRY(276u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEdit*, uint, uint, CScrollBar*, void>)&bap),
-                new AFX_MSGMAP_ENTRY(513u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&bbc),
-                new AFX_MSGMAP_ENTRY(514u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&bbd),
-                new AFX_MSGMAP_ENTRY(512u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&bax),
-                new AFX_MSGMAP_ENTRY(20u, 0u, 0u, 0u, AfxSig.EraseBkgnd, (void*)(delegate*<CHexEdit*, CDC*, int>)&bat),
-                new AFX_MSGMAP_ENTRY(135u, 0u, 0u, 0u, AfxSig.DlgCode, (void*)(delegate*<CHexEdit*, uint>)&baq),
-                new AFX_MSGMAP_ENTRY(8u, 0u, 0u, 0u, AfxSig.Focus, (void*)(delegate*<CHexEdit*, CWnd*, void>)&bam),
-                new AFX_MSGMAP_ENTRY(5u, 0u, 0u, 0u, AfxSig.Size, (void*)(delegate*<CHexEdit*, uint, int, int, void>)&ban));
+                new AFX_MSGMAP_ENTRY(256u, 0u, 0u, 0u, AfxSig.Key, (void*)(delegate*<CHexEdit*, uint, uint, uint, void>)&CHexEdit_OnKeyDown),
+                new AFX_MSGMAP_ENTRY(277u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEdit*, uint, uint, CScrollBar*, void>)&CHexEdit_OnVScroll),
+                new AFX_MSGMAP_ENTRY(276u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEdit*, uint, uint, CScrollBar*, void>)&CHexEdit_OnHScroll),
+                new AFX_MSGMAP_ENTRY(513u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&CHexEdit_OnLButtonDown),
+                new AFX_MSGMAP_ENTRY(514u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&CHexEdit_OnLButtonUp),
+                new AFX_MSGMAP_ENTRY(512u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CHexEdit*, uint, CPoint, void>)&CHexEdit_OnMouseMove),
+                new AFX_MSGMAP_ENTRY(20u, 0u, 0u, 0u, AfxSig.EraseBkgnd, (void*)(delegate*<CHexEdit*, CDC*, int>)&CHexEdit_OnEraseBkgnd),
+                new AFX_MSGMAP_ENTRY(135u, 0u, 0u, 0u, AfxSig.DlgCode, (void*)(delegate*<CHexEdit*, uint>)&CHexEdit_OnGetDlgCode),
+                new AFX_MSGMAP_ENTRY(8u, 0u, 0u, 0u, AfxSig.Focus, (void*)(delegate*<CHexEdit*, CWnd*, void>)&CHexEdit_OnKillFocus),
+                new AFX_MSGMAP_ENTRY(5u, 0u, 0u, 0u, AfxSig.Size, (void*)(delegate*<CHexEdit*, uint, int, int, void>)&CHexEdit_OnSize));
         }
 
         return hexEditMap;
     }
 
-    internal static unsafe void bam(CHexEdit* a, CWnd* pNewWnd)
+    internal static unsafe void CHexEdit_OnKillFocus(CHexEdit* a, CWnd* pNewWnd)
     {
         DestroyCaret();
 
         CWnd_Default((CWnd*)a);
     }
 
-    internal static unsafe void ban(CHexEdit* a, uint nType, int cx, int cy)
+    internal static unsafe void CHexEdit_OnSize(CHexEdit* a, uint nType, int cx, int cy)
     {
         CWnd_Default((CWnd*)a);
     }
@@ -172,7 +172,7 @@ internal partial class Module1
     /// with 16 per row and 10 rows a page is 160 bytes. Codes follow the Win32 SB_ values: 0 line
     /// up, 1 line down, 2 page up, 3 page down, 4 thumb position, 5 thumb track.
     /// </summary>
-    internal static unsafe void bao(CHexEdit* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
+    internal static unsafe void CHexEdit_OnVScroll(CHexEdit* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
     {
         if (*(int*)((byte*)a + 128) != 0)
         {
@@ -258,23 +258,23 @@ internal partial class Module1
             SetScrollPos(*(int*)((byte*)a + 32), 1, *(int*)((byte*)a + 136) / *(int*)((byte*)a + 156), 1);
 
             // When the scroll did not come from caret movement (180 == 0), the caret is shifted by
-            // the same number of bytes so it keeps its screen row. bbg and bbf set 180 to 1
-            // because they place the caret themselves.
+            // the same number of bytes so it keeps its screen row. CHexEdit_Move and
+            // CHexEdit_OnKeyDown set 180 to 1 because they place the caret themselves.
             if (*(int*)((byte*)a + 180) == 0)
             {
                 newState = prev;
                 *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + (*(int*)((byte*)a + 136) - newState);
             }
 
-            bbi(a, *(int*)((byte*)a + 140));
+            CHexEdit_RepositionCaret(a, *(int*)((byte*)a + 140));
         }
     }
 
-    internal static unsafe void bap(CHexEdit* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
+    internal static unsafe void CHexEdit_OnHScroll(CHexEdit* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
     {
     }
 
-    internal static unsafe uint baq(CHexEdit* a)
+    internal static unsafe uint CHexEdit_OnGetDlgCode(CHexEdit* a)
     {
         return 4u;
     }
@@ -282,14 +282,14 @@ internal partial class Module1
     /// <summary>
     /// 0x300000 is WS_VSCROLL | WS_HSCROLL, added before the window is created.
     /// </summary>
-    internal static unsafe int bar(CHexEdit* a, tagCREATESTRUCTW* cs)
+    internal static unsafe int CHexEdit_PreCreateWindow(CHexEdit* a, tagCREATESTRUCTW* cs)
     {
         *(int*)((byte*)cs + 32) = *(int*)((byte*)cs + 32) | 3145728;
 
         return CWnd_PreCreateWindow((CWnd*)a, cs);
     }
 
-    internal static unsafe int bas(CHexEdit* a, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
+    internal static unsafe int CHexEdit_Create(CHexEdit* a, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
     {
         void* font;
 
@@ -317,16 +317,17 @@ internal partial class Module1
     /// A nonzero return to WM_ERASEBKGND tells Windows the background is handled, so nothing is
     /// erased.
     /// </summary>
-    internal static unsafe int bat(CHexEdit* a, CDC* pDC)
+    internal static unsafe int CHexEdit_OnEraseBkgnd(CHexEdit* a, CDC* pDC)
     {
         return 1;
     }
 
     /// <summary>
     /// The arguments go to the fields out of parameter order: a to 164, h to 172, c to 168, w to
-    /// 176. 204 is set to 1 here and in bav whenever the layout settings change.
+    /// 176. 204 is set to 1 here and in CHexEdit_SetBytesPerRow whenever the layout settings
+    /// change.
     /// </summary>
-    internal static unsafe void bau(CHexEdit* e, int a, int h, int c, int w)
+    internal static unsafe void CHexEdit_SetOptions(CHexEdit* e, int a, int h, int c, int w)
     {
         *(int*)((byte*)e + 172) = h;
         *(int*)((byte*)e + 168) = c;
@@ -336,13 +337,13 @@ internal partial class Module1
         *(int*)((byte*)e + 204) = 1;
     }
 
-    internal static unsafe void bav(CHexEdit* a, int bpr)
+    internal static unsafe void CHexEdit_SetBytesPerRow(CHexEdit* a, int bpr)
     {
         *(int*)((byte*)a + 156) = bpr;
         *(int*)((byte*)a + 204) = 1;
     }
 
-    internal static unsafe void bax(CHexEdit* a, uint nFlags, CPoint point)
+    internal static unsafe void CHexEdit_OnMouseMove(CHexEdit* a, uint nFlags, CPoint point)
     {
     }
 
@@ -353,7 +354,7 @@ internal partial class Module1
     /// starts beyond the data length (132). The row check uses &lt;=, so one row below the last
     /// full row is still accepted.
     /// </summary>
-    internal static unsafe CPoint* bay(CHexEdit* a, CPoint* c, int x, int y)
+    internal static unsafe CPoint* CHexEdit_CalcPos(CHexEdit* a, CPoint* c, int x, int y)
     {
         y = y / *(int*)((byte*)a + 196);
         if (y >= 0 && y <= *(int*)((byte*)a + 160))
@@ -462,10 +463,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The caret spans the whole address column, 4 or 8 characters, as in bay. A thread owns a
-    /// single caret, so the old one is destroyed first.
+    /// The caret spans the whole address column, 4 or 8 characters, as in CHexEdit_CalcPos. A
+    /// thread owns a single caret, so the old one is destroyed first.
     /// </summary>
-    internal static unsafe void baz(CHexEdit* a)
+    internal static unsafe void CHexEdit_CreateAddressCaret(CHexEdit* a)
     {
         int currentUnitDisplayCount;
 
@@ -486,7 +487,7 @@ internal partial class Module1
     /// <summary>
     /// A one-character caret.
     /// </summary>
-    internal static unsafe void bba(CHexEdit* a)
+    internal static unsafe void CHexEdit_CreateEditCaret(CHexEdit* a)
     {
         DestroyCaret();
 
@@ -494,19 +495,19 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Left button down: the caret goes to the cell bay finds (a click outside every column
-    /// leaves it where it is) and the selection is cleared.
+    /// Left button down: the caret goes to the cell CHexEdit_CalcPos finds (a click outside every
+    /// column leaves it where it is) and the selection is cleared.
     /// </summary>
-    internal static unsafe void bbc(CHexEdit* a, uint nFlags, CPoint point)
+    internal static unsafe void CHexEdit_OnLButtonDown(CHexEdit* a, uint nFlags, CPoint point)
     {
         CPoint cell;
 
-        bay(a, &cell, point.x, point.y);
-        bbh(a, -1, -1);
-        bbi(a, *(int*)((byte*)a + 140));
+        CHexEdit_CalcPos(a, &cell, point.x, point.y);
+        CHexEdit_SetSel(a, -1, -1);
+        CHexEdit_RepositionCaret(a, *(int*)((byte*)a + 140));
     }
 
-    internal static unsafe void bbd(CHexEdit* a, uint nFlags, CPoint point)
+    internal static unsafe void CHexEdit_OnLButtonUp(CHexEdit* a, uint nFlags, CPoint point)
     {
         // Capture is released only while a selection exists (148 != -1).
         if (*(int*)((byte*)a + 148) != -1)
@@ -521,7 +522,7 @@ internal partial class Module1
     /// Key handler. The high bit of GetKeyState(VK_SHIFT) means Shift is down. 180 is saved and
     /// forced to 1 so nested scrolls leave the caret alone, and it is restored at the end.
     /// </summary>
-    internal static unsafe void bbf(CHexEdit* a, uint nChar, uint nRepCnt, uint nFlags)
+    internal static unsafe void CHexEdit_OnKeyDown(CHexEdit* a, uint nChar, uint nRepCnt, uint nFlags)
     {
         int currentSelEnd;
         int keyState = GetKeyState(16) & int.MinValue;
@@ -552,7 +553,7 @@ internal partial class Module1
                 break;
             }
 
-            bbg(a, 0, 0);
+            CHexEdit_Move(a, 0, 0);
 
             break;
 
@@ -566,8 +567,8 @@ internal partial class Module1
                     *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
                 }
 
-                bao(a, 2u, 0u, null);
-                bbg(a, 0, 0);
+                CHexEdit_OnVScroll(a, 2u, 0u, null);
+                CHexEdit_Move(a, 0, 0);
 
                 *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
 
@@ -576,9 +577,9 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
-            bao(a, 2u, 0u, null);
-            bbg(a, 0, 0);
+            CHexEdit_SetSel(a, -1, -1);
+            CHexEdit_OnVScroll(a, 2u, 0u, null);
+            CHexEdit_Move(a, 0, 0);
 
             break;
 
@@ -590,8 +591,8 @@ internal partial class Module1
                     *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
                 }
 
-                bao(a, 3u, 0u, null);
-                bbg(a, 0, 0);
+                CHexEdit_OnVScroll(a, 3u, 0u, null);
+                CHexEdit_Move(a, 0, 0);
 
                 *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
 
@@ -600,9 +601,9 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
-            bao(a, 3u, 0u, null);
-            bbg(a, 0, 0);
+            CHexEdit_SetSel(a, -1, -1);
+            CHexEdit_OnVScroll(a, 3u, 0u, null);
+            CHexEdit_Move(a, 0, 0);
 
             break;
 
@@ -623,8 +624,8 @@ internal partial class Module1
                     // Ctrl+Shift+End scrolls so the last row is at the bottom, rounding to the
                     // nearest row. Length 1000, 16 per row, 10 rows: (8 + 1000) / 16 - 10 = 53
                     // rows.
-                    bao(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
-                    bbg(a, 0, 0);
+                    CHexEdit_OnVScroll(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
+                    CHexEdit_Move(a, 0, 0);
                 }
                 else
                 {
@@ -637,7 +638,7 @@ internal partial class Module1
                         *(int*)((byte*)a + 140) = currentSelEnd - 1;
                     }
 
-                    bbg(a, 0, 0);
+                    CHexEdit_Move(a, 0, 0);
                 }
 
                 *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
@@ -646,7 +647,7 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
+            CHexEdit_SetSel(a, -1, -1);
 
             if ((GetKeyState(17) & int.MinValue) != 0)
             {
@@ -655,16 +656,16 @@ internal partial class Module1
 
                 if (*(int*)((byte*)a + 184) != 0)
                 {
-                    bao(a, 5u, 0u, null);
+                    CHexEdit_OnVScroll(a, 5u, 0u, null);
                 }
                 else
                 {
                     pageSize = *(int*)((byte*)a + 156);
 
-                    bao(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
+                    CHexEdit_OnVScroll(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
                 }
 
-                bbg(a, 0, 0);
+                CHexEdit_Move(a, 0, 0);
             }
             else
             {
@@ -677,7 +678,7 @@ internal partial class Module1
                     *(int*)((byte*)a + 140) = currentSelEnd - 1;
                 }
 
-                bbg(a, 0, 0);
+                CHexEdit_Move(a, 0, 0);
             }
 
             break;
@@ -692,15 +693,15 @@ internal partial class Module1
 
                 if ((GetKeyState(17) & int.MinValue) != 0)
                 {
-                    bao(a, 5u, 0u, null);
-                    bbg(a, 0, 0);
+                    CHexEdit_OnVScroll(a, 5u, 0u, null);
+                    CHexEdit_Move(a, 0, 0);
                 }
                 else
                 {
                     pageSize = *(int*)((byte*)a + 156);
                     *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / pageSize * pageSize;
 
-                    bbg(a, 0, 0);
+                    CHexEdit_Move(a, 0, 0);
                 }
 
                 *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
@@ -710,21 +711,21 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
+            CHexEdit_SetSel(a, -1, -1);
 
             if ((GetKeyState(17) & int.MinValue) != 0)
             {
-                bao(a, 5u, 0u, null);
+                CHexEdit_OnVScroll(a, 5u, 0u, null);
 
                 *(int*)((byte*)a + 140) = 0;
-                bbg(a, 0, 0);
+                CHexEdit_Move(a, 0, 0);
             }
             else
             {
                 pageSize = *(int*)((byte*)a + 156);
                 *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / pageSize * pageSize;
 
-                bbg(a, 0, 0);
+                CHexEdit_Move(a, 0, 0);
             }
 
             break;
@@ -737,7 +738,7 @@ internal partial class Module1
                     *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
                 }
 
-                bbg(a, -1, 0);
+                CHexEdit_Move(a, -1, 0);
 
                 *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
 
@@ -746,8 +747,8 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
-            bbg(a, -1, 0);
+            CHexEdit_SetSel(a, -1, -1);
+            CHexEdit_Move(a, -1, 0);
 
             break;
 
@@ -759,7 +760,7 @@ internal partial class Module1
                     *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
                 }
 
-                bbg(a, 0, -1);
+                CHexEdit_Move(a, 0, -1);
 
                 *(int*)((byte*)a + 152) = *(int*)((byte*)a + 140);
 
@@ -768,8 +769,8 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
-            bbg(a, 0, -1);
+            CHexEdit_SetSel(a, -1, -1);
+            CHexEdit_Move(a, 0, -1);
 
             break;
 
@@ -781,7 +782,7 @@ internal partial class Module1
                     *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
                 }
 
-                bbg(a, 1, 0);
+                CHexEdit_Move(a, 1, 0);
 
                 currentPos = *(int*)((byte*)a + 140);
 
@@ -801,8 +802,8 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
-            bbg(a, 1, 0);
+            CHexEdit_SetSel(a, -1, -1);
+            CHexEdit_Move(a, 1, 0);
 
             break;
 
@@ -814,7 +815,7 @@ internal partial class Module1
                     *(int*)((byte*)a + 148) = *(int*)((byte*)a + 140);
                 }
 
-                bbg(a, 0, 1);
+                CHexEdit_Move(a, 0, 1);
 
                 currentPos = *(int*)((byte*)a + 140);
 
@@ -832,8 +833,8 @@ internal partial class Module1
                 break;
             }
 
-            bbh(a, -1, -1);
-            bbg(a, 0, 1);
+            CHexEdit_SetSel(a, -1, -1);
+            CHexEdit_Move(a, 0, 1);
 
             break;
 
@@ -846,7 +847,7 @@ internal partial class Module1
                 selLen = 1;
             }
 
-            bbs(a, *(int*)((byte*)a + 140), selLen);
+            CHexEdit_InsertBytes(a, *(int*)((byte*)a + 140), selLen);
             RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
 
             break;
@@ -856,13 +857,13 @@ internal partial class Module1
             // removed.
             if (*(int*)((byte*)a + 148) != -1)
             {
-                bbk(a);
+                CHexEdit_OnEditClear(a);
             }
             else
             {
                 currentPos = *(int*)((byte*)a + 140);
 
-                bbr(a, currentPos, currentPos + 1);
+                CHexEdit_DeleteBytes(a, currentPos, currentPos + 1);
                 RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
             }
 
@@ -877,7 +878,7 @@ internal partial class Module1
     /// and 3 flip on every horizontal step and change the byte only on 2 to 3 leftward or 3 to 2
     /// rightward, so two Left or Right presses cross one byte.
     /// </summary>
-    internal static unsafe void bbg(CHexEdit* a, int x, int y)
+    internal static unsafe void CHexEdit_Move(CHexEdit* a, int x, int y)
     {
         switch (*(int*)((byte*)a + 144))
         {
@@ -935,39 +936,40 @@ internal partial class Module1
 
         if (*(int*)((byte*)a + 140) < *(int*)((byte*)a + 136))
         {
-            bao(a, 0u, 0u, null);
+            CHexEdit_OnVScroll(a, 0u, 0u, null);
         }
 
         if (*(int*)((byte*)a + 140) >= *(int*)((byte*)a + 160) * *(int*)((byte*)a + 156) + *(int*)((byte*)a + 136))
         {
-            bao(a, 1u, 0u, null);
+            CHexEdit_OnVScroll(a, 1u, 0u, null);
         }
 
         *(int*)((byte*)a + 180) = 0;
 
-        bbi(a, *(int*)((byte*)a + 140));
+        CHexEdit_RepositionCaret(a, *(int*)((byte*)a + 140));
     }
 
     /// <summary>
     /// Sets the selection to start..end (-1, -1 clears it), ordered, and redraws.
     /// </summary>
-    internal static unsafe void bbh(CHexEdit* a, int start, int end)
+    internal static unsafe void CHexEdit_SetSel(CHexEdit* a, int start, int end)
     {
         *(int*)((byte*)a + 148) = start;
         *(int*)((byte*)a + 152) = end;
 
-        bbq(a);
+        CHexEdit_NormalizeSel(a);
 
         RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
     }
 
     /// <summary>
-    /// Creates the caret that fits the mode (baz in mode 0, bba otherwise) and places it on the
-    /// address's cell, the inverse of bay: row (address - top) / bytes per row, column from the
-    /// hex start at 208 (3 characters a byte, one more in mode 3) or from the text start at 212
-    /// (one a byte). An address off the visible rows hides the caret.
+    /// Creates the caret that fits the mode (CHexEdit_CreateAddressCaret in mode 0,
+    /// CHexEdit_CreateEditCaret otherwise) and places it on the address's cell, the inverse of
+    /// CHexEdit_CalcPos: row (address - top) / bytes per row, column from the hex start at 208 (3
+    /// characters a byte, one more in mode 3) or from the text start at 212 (one a byte). An
+    /// address off the visible rows hides the caret.
     /// </summary>
-    internal static unsafe void bbi(CHexEdit* a, int address)
+    internal static unsafe void CHexEdit_RepositionCaret(CHexEdit* a, int address)
     {
         int mode = *(int*)((byte*)a + 144);
         int offset = address - *(int*)((byte*)a + 136);
@@ -977,11 +979,11 @@ internal partial class Module1
 
         if (mode == 0)
         {
-            baz(a);
+            CHexEdit_CreateAddressCaret(a);
         }
         else
         {
-            bba(a);
+            CHexEdit_CreateEditCaret(a);
         }
 
         row = offset / bytesPerRow;
@@ -1016,15 +1018,15 @@ internal partial class Module1
     /// <summary>
     /// Deletes the range between 148 and 152 and leaves the caret at the selection start.
     /// </summary>
-    internal static unsafe void bbk(CHexEdit* a)
+    internal static unsafe void CHexEdit_OnEditClear(CHexEdit* a)
     {
         int selStart = *(int*)((byte*)a + 148);
         *(int*)((byte*)a + 140) = selStart;
 
         int selEnd = *(int*)((byte*)a + 152);
 
-        bbr(a, selStart, selEnd);
-        bbi(a, *(int*)((byte*)a + 140));
+        CHexEdit_DeleteBytes(a, selStart, selEnd);
+        CHexEdit_RepositionCaret(a, *(int*)((byte*)a + 140));
         RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
     }
 
@@ -1032,9 +1034,9 @@ internal partial class Module1
     /// Copies the selected bytes to the clipboard as they are, in a format of the editor's own
     /// (0x200, the first private one).
     /// </summary>
-    internal static unsafe void bbl(CHexEdit* a)
+    internal static unsafe void CHexEdit_OnEditCopy(CHexEdit* a)
     {
-        bbq(a);
+        CHexEdit_NormalizeSel(a);
 
         int selStart = *(int*)((byte*)a + 148);
         int count = *(int*)((byte*)a + 152) - selStart;
@@ -1063,18 +1065,18 @@ internal partial class Module1
         CloseClipboard();
     }
 
-    internal static unsafe void bbm(CHexEdit* a)
+    internal static unsafe void CHexEdit_OnEditCut(CHexEdit* a)
     {
-        bbl(a);
+        CHexEdit_OnEditCopy(a);
 
-        bbr(a, *(int*)((byte*)a + 148), *(int*)((byte*)a + 152));
+        CHexEdit_DeleteBytes(a, *(int*)((byte*)a + 148), *(int*)((byte*)a + 152));
         RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
     }
 
     /// <summary>
     /// Selects every byte (0 up to the length) and removes the caret.
     /// </summary>
-    internal static unsafe void bbo(CHexEdit* a)
+    internal static unsafe void CHexEdit_OnEditSelectAll(CHexEdit* a)
     {
         *(int*)((byte*)a + 148) = 0;
         *(int*)((byte*)a + 152) = *(int*)((byte*)a + 132);
@@ -1092,7 +1094,7 @@ internal partial class Module1
     /// Orders the selection so start &lt;= end by exchanging the values with XOR: start 9, end 4
     /// becomes 4, 9.
     /// </summary>
-    internal static unsafe void bbq(CHexEdit* a)
+    internal static unsafe void CHexEdit_NormalizeSel(CHexEdit* a)
     {
         int selStart = *(int*)((byte*)a + 148);
         int selEnd = *(int*)((byte*)a + 152);
@@ -1114,7 +1116,7 @@ internal partial class Module1
     /// Removes the bytes between start and end, whichever of the two comes first, through the data
     /// handle at 128, shortens the length at 132 and clears the selection.
     /// </summary>
-    internal static unsafe void bbr(CHexEdit* a, int start, int end)
+    internal static unsafe void CHexEdit_DeleteBytes(CHexEdit* a, int start, int end)
     {
         int length = *(int*)((byte*)a + 132);
 
@@ -1149,7 +1151,7 @@ internal partial class Module1
     /// <summary>
     /// Inserts count zero bytes at at through the data handle at 128 and lengthens 132.
     /// </summary>
-    internal static unsafe void bbs(CHexEdit* a, int at, int count)
+    internal static unsafe void CHexEdit_InsertBytes(CHexEdit* a, int at, int count)
     {
         int length = *(int*)((byte*)a + 132);
         int hData = LocalReAlloc(*(int*)((byte*)a + 128), (uint)(length + count), 2u);
@@ -1171,7 +1173,7 @@ internal partial class Module1
         *(int*)((byte*)a + 132) = length + count;
     }
 
-    internal static unsafe void bbv(COleDataObject* a)
+    internal static unsafe void COleDataObject_Destructor(COleDataObject* a)
     {
         COleDataObject_Release(a);
     }
@@ -1179,7 +1181,7 @@ internal partial class Module1
     /// <summary>
     /// Type 4 is RT_MENU.
     /// </summary>
-    internal static unsafe int bbw(CMenu* a, uint nIDResource)
+    internal static unsafe int CMenu_LoadMenu(CMenu* a, uint nIDResource)
     {
         ushort resourceId;
 
@@ -1188,12 +1190,12 @@ internal partial class Module1
         return CMenu_Attach(a, LoadMenuW(AfxFindResourceHandle(resourceId, 4), resourceId));
     }
 
-    internal static unsafe CRuntimeClass* bbz()
+    internal static unsafe CRuntimeClass* CHexEditDlg_GetBaseClass()
     {
         return CDialog_GetThisClass();
     }
 
-    internal static unsafe void bce(CHexEditDlg* a, CDataExchange* pDX)
+    internal static unsafe void CHexEditDlg_DoDataExchange(CHexEditDlg* a, CDataExchange* pDX)
     {
         DDX_Control(pDX, 1025, (CWnd*)((byte*)a + 208));
         DDX_Control(pDX, 1019, (CWnd*)((byte*)a + 336));
@@ -1219,9 +1221,9 @@ internal partial class Module1
         DDX_Control(pDX, 1026, (CWnd*)((byte*)a + 1784));
     }
 
-    internal static unsafe AFX_MSGMAP* bcf(CHexEditDlg* a)
+    internal static unsafe AFX_MSGMAP* CHexEditDlg_GetMessageMap(CHexEditDlg* a)
     {
-        return bcg();
+        return CHexEditDlg_GetThisMessageMap();
     }
 
     private static unsafe AFX_MSGMAP* hexEditDlgMap;
@@ -1230,20 +1232,20 @@ internal partial class Module1
     /// The dialog's message map: the slider's horizontal scroll, the check boxes 1020, 1021,
     /// 1022, 1024 and 1036, the radio group 1028, the combo box 1032 and the drag icon.
     /// </summary>
-    internal static unsafe AFX_MSGMAP* bcg()
+    internal static unsafe AFX_MSGMAP* CHexEditDlg_GetThisMessageMap()
     {
         if (hexEditDlgMap == null)
         {
             hexEditDlgMap = AfxMessageMap(
-                new AFX_MSGMAP_ENTRY(276u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEditDlg*, uint, uint, CScrollBar*, void>)&bci),
-                new AFX_MSGMAP_ENTRY(273u, 0u, 1020u, 1020u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcl),
-                new AFX_MSGMAP_ENTRY(273u, 0u, 1021u, 1021u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcm),
-                new AFX_MSGMAP_ENTRY(273u, 0u, 1022u, 1022u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcn),
-                new AFX_MSGMAP_ENTRY(273u, 0u, 1024u, 1024u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bco),
-                new AFX_MSGMAP_ENTRY(273u, 0u, 1028u, 1029u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcp),
-                new AFX_MSGMAP_ENTRY(273u, 0u, 1036u, 1036u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bcv),
-                new AFX_MSGMAP_ENTRY(273u, 1u, 1032u, 1032u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&bdb),
-                new AFX_MSGMAP_ENTRY(55u, 0u, 0u, 0u, AfxSig.Icon, (void*)(delegate*<CHexEditDlg*, HICON__*>)&bck));
+                new AFX_MSGMAP_ENTRY(276u, 0u, 0u, 0u, AfxSig.Scroll, (void*)(delegate*<CHexEditDlg*, uint, uint, CScrollBar*, void>)&CHexEditDlg_OnHScroll),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1020u, 1020u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&CHexEditDlg_OnAddressCheck),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1021u, 1021u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&CHexEditDlg_OnHexCheck),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1022u, 1022u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&CHexEditDlg_OnAsciiCheck),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1024u, 1024u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&CHexEditDlg_OnWideAddressCheck),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1028u, 1029u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&CHexEditDlg_OnRadio),
+                new AFX_MSGMAP_ENTRY(273u, 0u, 1036u, 1036u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&CHexEditDlg_OnCheck1036),
+                new AFX_MSGMAP_ENTRY(273u, 1u, 1032u, 1032u, AfxSig.Command, (void*)(delegate*<CHexEditDlg*, void>)&CHexEditDlg_OnComboSelChange),
+                new AFX_MSGMAP_ENTRY(55u, 0u, 0u, 0u, AfxSig.Icon, (void*)(delegate*<CHexEditDlg*, HICON__*>)&CHexEditDlg_OnQueryDragIcon));
         }
 
         return hexEditDlgMap;
@@ -1253,59 +1255,59 @@ internal partial class Module1
     /// The trackbar position (TBM_GETPOS) becomes the bytes per row. 368 is 336 + 32, the hex
     /// editor's own window handle.
     /// </summary>
-    internal static unsafe void bci(CHexEditDlg* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
+    internal static unsafe void CHexEditDlg_OnHScroll(CHexEditDlg* a, uint nSBCode, uint nPos, CScrollBar* pScrollBar)
     {
         HWND__* sliderWnd = (HWND__*)*(int*)((byte*)a + 240);
         int newBpr = SendMessageW(sliderWnd, 1024u, 0u, 0);
 
-        bav((CHexEdit*)((byte*)a + 336), newBpr);
+        CHexEdit_SetBytesPerRow((CHexEdit*)((byte*)a + 336), newBpr);
         RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
 
         CWnd_OnHScroll((CWnd*)a, nSBCode, nPos, pScrollBar);
     }
 
-    internal static unsafe HICON__* bck(CHexEditDlg* a)
+    internal static unsafe HICON__* CHexEditDlg_OnQueryDragIcon(CHexEditDlg* a)
     {
         return CWnd_Default((CWnd*)a);
     }
 
-    internal static unsafe void bcl(CHexEditDlg* a)
+    internal static unsafe void CHexEditDlg_OnAddressCheck(CHexEditDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
-        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+        CHexEdit_SetOptions((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
         RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
     }
 
-    internal static unsafe void bcm(CHexEditDlg* a)
+    internal static unsafe void CHexEditDlg_OnHexCheck(CHexEditDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
-        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+        CHexEdit_SetOptions((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
         RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
     }
 
-    internal static unsafe void bcn(CHexEditDlg* a)
+    internal static unsafe void CHexEditDlg_OnAsciiCheck(CHexEditDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
-        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+        CHexEdit_SetOptions((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
         RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
     }
 
-    internal static unsafe void bco(CHexEditDlg* a)
+    internal static unsafe void CHexEditDlg_OnWideAddressCheck(CHexEditDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
-        bau((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
+        CHexEdit_SetOptions((CHexEdit*)((byte*)a + 336), *(int*)((byte*)a + 568), *(int*)((byte*)a + 572),
             *(int*)((byte*)a + 576), *(int*)((byte*)a + 580));
 
         RedrawWindow(*(int*)((byte*)a + 368), 0, 0, 261u);
     }
 
-    internal static unsafe void bcp(CHexEditDlg* a)
+    internal static unsafe void CHexEditDlg_OnRadio(CHexEditDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
 
@@ -1335,7 +1337,7 @@ internal partial class Module1
         CWnd_UpdateData((CWnd*)a, 0);
     }
 
-    internal static unsafe void bcv(CHexEditDlg* a)
+    internal static unsafe void CHexEditDlg_OnCheck1036(CHexEditDlg* a)
     {
         CWnd_UpdateData((CWnd*)a, 1);
 
@@ -1346,12 +1348,12 @@ internal partial class Module1
     /// <summary>
     /// Keeps what the combo box 1032 chose, 255 for nothing.
     /// </summary>
-    internal static unsafe void bcz(CHexEditDlg* a, byte choice)
+    internal static unsafe void CHexEditDlg_SetComboChoice(CHexEditDlg* a, byte choice)
     {
         a->comboChoice = choice;
     }
 
-    internal static unsafe void bdb(CHexEditDlg* a)
+    internal static unsafe void CHexEditDlg_OnComboSelChange(CHexEditDlg* a)
     {
         HWND__* comboWnd;
 
@@ -1359,7 +1361,7 @@ internal partial class Module1
 
         comboWnd = (HWND__*)*(int*)((byte*)a + 624);
         // CB_GETCURSEL returns -1 when nothing is selected, which the byte cast turns into 255.
-        bcz(a, (byte)SendMessageW(comboWnd, 327u, 0u, 0));
+        CHexEditDlg_SetComboChoice(a, (byte)SendMessageW(comboWnd, 327u, 0u, 0));
     }
 
     internal static unsafe void bdc(CSimpleTreeCtrl.TreeCtrlItem* a)
@@ -1390,14 +1392,14 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe CRuntimeClass* bds()
+    internal static unsafe CRuntimeClass* CMyTabCtrl_GetBaseClass()
     {
         return CTabCtrl_GetThisClass();
     }
 
-    internal static unsafe AFX_MSGMAP* bdx(CMyTabCtrl* a)
+    internal static unsafe AFX_MSGMAP* CMyTabCtrl_GetMessageMap(CMyTabCtrl* a)
     {
-        return bdy();
+        return CMyTabCtrl_GetThisMessageMap();
     }
 
     private static unsafe AFX_MSGMAP* tabCtrlMap;
@@ -1406,20 +1408,20 @@ internal partial class Module1
     /// The tab control's message map: the left button down, its own selection change
     /// (TCN_SELCHANGE) and the control colour.
     /// </summary>
-    internal static unsafe AFX_MSGMAP* bdy()
+    internal static unsafe AFX_MSGMAP* CMyTabCtrl_GetThisMessageMap()
     {
         if (tabCtrlMap == null)
         {
             tabCtrlMap = AfxMessageMap(
-                new AFX_MSGMAP_ENTRY(513u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CMyTabCtrl*, uint, CPoint, void>)&beh),
-                new AFX_MSGMAP_ENTRY(78u, unchecked((uint)-551), 0u, 0u, AfxSig.Notify, (void*)(delegate*<CMyTabCtrl*, tagNMHDR*, int*, void>)&bei),
-                new AFX_MSGMAP_ENTRY(25u, 0u, 0u, 0u, AfxSig.CtlColor, (void*)(delegate*<CMyTabCtrl*, CDC*, CWnd*, uint, HBRUSH__*>)&bek));
+                new AFX_MSGMAP_ENTRY(513u, 0u, 0u, 0u, AfxSig.Mouse, (void*)(delegate*<CMyTabCtrl*, uint, CPoint, void>)&CMyTabCtrl_OnLButtonDown),
+                new AFX_MSGMAP_ENTRY(78u, unchecked((uint)-551), 0u, 0u, AfxSig.Notify, (void*)(delegate*<CMyTabCtrl*, tagNMHDR*, int*, void>)&CMyTabCtrl_OnSelChange),
+                new AFX_MSGMAP_ENTRY(25u, 0u, 0u, 0u, AfxSig.CtlColor, (void*)(delegate*<CMyTabCtrl*, CDC*, CWnd*, uint, HBRUSH__*>)&CMyTabCtrl_OnCtlColor));
         }
 
         return tabCtrlMap;
     }
 
-    internal static unsafe void beh(CMyTabCtrl* a, uint nFlags, CPoint point)
+    internal static unsafe void CMyTabCtrl_OnLButtonDown(CMyTabCtrl* a, uint nFlags, CPoint point)
     {
         CWnd_Default((CWnd*)a);
 
@@ -1427,15 +1429,15 @@ internal partial class Module1
         // TCM_GETCURFOCUS returns the index of the tab that has the focus.
         int selectedTab = SendMessageW(tabWnd, 4911u, 0u, 0);
 
-        bej(a, selectedTab);
+        CMyTabCtrl_SelectTab(a, selectedTab);
     }
 
-    internal static unsafe void bei(CMyTabCtrl* a, tagNMHDR* pNMHDR, int* pResult)
+    internal static unsafe void CMyTabCtrl_OnSelChange(CMyTabCtrl* a, tagNMHDR* pNMHDR, int* pResult)
     {
         HWND__* tabWnd = (HWND__*)*(int*)((byte*)a + 32);
         int selectedTab = SendMessageW(tabWnd, 4911u, 0u, 0);
 
-        bej(a, selectedTab);
+        CMyTabCtrl_SelectTab(a, selectedTab);
 
         *pResult = 0;
     }
@@ -1443,7 +1445,7 @@ internal partial class Module1
     /// <summary>
     /// Makes the tab the selected one (TCM_SETCURSEL) and redraws the control.
     /// </summary>
-    internal static unsafe void bej(CMyTabCtrl* a, int tab)
+    internal static unsafe void CMyTabCtrl_SelectTab(CMyTabCtrl* a, int tab)
     {
         HWND__* tabWnd = (HWND__*)*(int*)((byte*)a + 32);
 
@@ -1452,7 +1454,7 @@ internal partial class Module1
         RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
     }
 
-    internal static unsafe HBRUSH__* bek(CMyTabCtrl* a, CDC* pDC, CWnd* pWnd, uint nCtlColor)
+    internal static unsafe HBRUSH__* CMyTabCtrl_OnCtlColor(CMyTabCtrl* a, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
         HBRUSH__* result = CWnd_OnCtlColor((CWnd*)a, pDC, pWnd, nCtlColor);
 
@@ -1473,7 +1475,7 @@ internal partial class Module1
     /// message 1525 with wParam 0 or 1. Right, Left and Tab reset 176 to -1 and pass on. Escape is
     /// swallowed.
     /// </summary>
-    internal static unsafe int bem(CMyTabCtrl* a, tagMSG* pMsg)
+    internal static unsafe int CMyTabCtrl_PreTranslateMessage(CMyTabCtrl* a, tagMSG* pMsg)
     {
         uint key;
         uint message = (uint)(*(int*)((byte*)pMsg + 4));
@@ -1525,12 +1527,12 @@ internal partial class Module1
         return CWnd_PreTranslateMessage((CWnd*)a, pMsg);
     }
 
-    internal static unsafe int bep(CWnd* a, CDC* pDC)
+    internal static unsafe int CWnd_ReleaseDC(CWnd* a, CDC* pDC)
     {
         return ReleaseDC(*(int*)((byte*)a + 32), *(int*)((byte*)pDC + 4));
     }
 
-    internal static unsafe CDC* beq(CWnd* a)
+    internal static unsafe CDC* CWnd_GetDC(CWnd* a)
     {
         return CDC_FromHandle(GetDC(*(int*)((byte*)a + 32)));
     }
@@ -1555,7 +1557,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe int bfc(CSimpleTreeCtrl.TreeCtrlItem* a)
+    internal static unsafe int TreeCtrlItem_GetChildCount(CSimpleTreeCtrl.TreeCtrlItem* a)
     {
         int startPointer = *(int*)((byte*)a + 20);
         int endPointer = *(int*)((byte*)a + 24);

@@ -83,7 +83,7 @@ namespace AlmeTra.Tests
             Func<uint, uint, int> send = (message, key) =>
             {
                 tagMSG m = new tagMSG { hwnd = 77, message = message, wParam = key };
-                return Module1.bem(tab, &m);
+                return Module1.CMyTabCtrl_PreTranslateMessage(tab, &m);
             };
             Module1.postedMessages.Clear();
             Assert.Equal(new[] { 1, 1, 1 }, new[] { send(256u, 40u), send(256u, 38u), send(256u, 27u) });
@@ -117,7 +117,7 @@ namespace AlmeTra.Tests
             byte* item = stackalloc byte[28];
             F(item, 20) = 1000;
             F(item, 24) = 1012;
-            Assert.Equal(3, Module1.bfc((CSimpleTreeCtrl.TreeCtrlItem*)item));
+            Assert.Equal(3, Module1.TreeCtrlItem_GetChildCount((CSimpleTreeCtrl.TreeCtrlItem*)item));
         }
 
         [Fact]
@@ -126,12 +126,12 @@ namespace AlmeTra.Tests
             pdo_config_t config = new pdo_config_t();
             config.ObjsCnt[0] = 3;
             config.ObjsCnt[1] = 2;
-            Assert.Equal(1, Module1.azg(null, &config, 2, 1, 0x607A, 2, 32));
+            Assert.Equal(1, Module1.CZentaNexDlg_SetPdoTableEntry(null, &config, 2, 1, 0x607A, 2, 32));
             Assert.Equal(0x607A0220u, config.Table[6]);
-            Assert.Equal(1, Module1.azg(null, &config, 0, 1, 0x6040, 0, 16));
+            Assert.Equal(1, Module1.CZentaNexDlg_SetPdoTableEntry(null, &config, 0, 1, 0x6040, 0, 16));
             Assert.Equal(0x60400010u, config.Table[1]);
             config.ObjsCnt[1] = 0;
-            Assert.Equal(-1, Module1.azg(null, &config, 3, 0, 0x6041, 0, 16));
+            Assert.Equal(-1, Module1.CZentaNexDlg_SetPdoTableEntry(null, &config, 3, 0, 0x6041, 0, 16));
             Assert.Equal(0u, config.Table[3]);
         }
 
@@ -143,26 +143,26 @@ namespace AlmeTra.Tests
             int pin = F(main, 151016) = Module1.GetDlgItem(Hwnd(main), 1001);
             int first = F(main, 151272) = Module1.GetDlgItem(Hwnd(main), 1002);
             int second = F(main, 151400) = Module1.GetDlgItem(Hwnd(main), 1003);
-            Module1.azw(main);
+            Module1.CZentaNexDlg_OnFirstRadio(main);
             Assert.Equal(new[] { 1, 0 }, new[] { Check(first), Check(second) });
-            Module1.azx(main);
+            Module1.CZentaNexDlg_OnSecondRadio(main);
             Assert.Equal(new[] { 0, 1 }, new[] { Check(first), Check(second) });
 
             Module1.SendMessageW(pin, 241u, 2u, 0);
-            Module1.azq(main);
+            Module1.CZentaNexDlg_OnConfigPinClicked(main);
             Assert.Equal(2u, Module1.ax9ConfigPin);
             Module1.SendMessageW(pin, 241u, 0u, 0);
-            Module1.azq(main);
+            Module1.CZentaNexDlg_OnConfigPinClicked(main);
             Assert.Equal(0u, Module1.ax9ConfigPin);
-            Module1.azh(main);
+            Module1.CZentaNexDlg_UpdateConfigPinState(main);
             Assert.Equal(0, Module1.IsWindowEnabled(pin));
             F(main, 150576) = 1;
-            Module1.azh(main);
+            Module1.CZentaNexDlg_UpdateConfigPinState(main);
             Assert.Equal(1, Module1.IsWindowEnabled(pin));
 
             CAboutDlg* about = Module1.AfxNew<CAboutDlg>(null);
             Module1.CWnd_Create((CWnd*)about, null, null, 0u, null, null, 0u, null);
-            Module1.azr(about);
+            Module1.CAboutDlg_OnOK(about);
             Assert.Contains("ended [#" + Hwnd(about) + "=1]", Module1.AfxHostState());
         }
     }

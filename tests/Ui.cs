@@ -25,7 +25,7 @@ namespace AlmeTra.Tests
             CHexEdit* hex = (CHexEdit*)((byte*)dlg + 336);
             *(CWndVtbl**)hex = CHexEdit.Vtbl;
             Module1.CWnd_Create((CWnd*)dlg, null, null, 0u, null, null, 0u, null);
-            Module1.bas(hex, null, null, 0u, null, (CWnd*)dlg, 1019u, null);
+            Module1.CHexEdit_Create(hex, null, null, 0u, null, (CWnd*)dlg, 1019u, null);
             int hData = Module1.LocalAlloc(0u, 64u);
             byte* data = (byte*)Module1.LocalLock(hData);
             for (int i = 0; i < 64; i++)

@@ -34,7 +34,7 @@ internal static unsafe class Program
 
     private static int Main()
     {
-        // The dialog, and its hex editor at 336 created through bas with a font.
+        // The dialog, and its hex editor at 336 created through CHexEdit_Create with a font.
         CHexEditDlg* dlg = Module1.AfxNew<CHexEditDlg>(CHexEditDlg.Vtbl);
         hex = (CHexEdit*)((byte*)dlg + 336);
         *(CWndVtbl**)hex = CHexEdit.Vtbl;
@@ -42,7 +42,7 @@ internal static unsafe class Program
         int hDlg = *(int*)((byte*)dlg + 32);
         Module1.CGdiObject_Attach((CGdiObject*)((byte*)hex + 188), (void*)Module1.GetStockObject(17));
         tagRECT rect = new tagRECT { right = 560, bottom = 32 };
-        Module1.bas(hex, null, null, 0x50000000u, &rect, (CWnd*)dlg, 1019u, null);
+        Module1.CHexEdit_Create(hex, null, null, 0x50000000u, &rect, (CWnd*)dlg, 1019u, null);
         int hHex = *(int*)((byte*)hex + 32);
 
         // 64 bytes, 16 a row, 2 rows in view; 8 x 16 pixel characters, the hex column from 48
@@ -137,7 +137,7 @@ internal static unsafe class Program
         Module1.SendMessageW(hTab, 78u, 0ul, (long)&nm);
         Step("tab change, focus 1: selected " + Module1.SendMessageW(hTab, 4875u, 0u, 0));
         tagMSG down = new tagMSG { hwnd = hTab, message = 256u, wParam = 40u };
-        Step("tab pre-translates Down: " + Module1.bem(tab, &down));
+        Step("tab pre-translates Down: " + Module1.CMyTabCtrl_PreTranslateMessage(tab, &down));
 
         // The main dialog: its config-pin check box and radio pair, with handles the host gives.
         CZentaNexDlg* main = Module1.AfxNew<CZentaNexDlg>(null);
@@ -146,23 +146,23 @@ internal static unsafe class Program
         *(int*)((byte*)main + 151016) = Module1.GetDlgItem(hMain, 1001);
         *(int*)((byte*)main + 151272) = Module1.GetDlgItem(hMain, 1002);
         *(int*)((byte*)main + 151400) = Module1.GetDlgItem(hMain, 1003);
-        Module1.azw(main);
-        Step("main dialog: first radio (azw)");
-        Module1.azx(main);
-        Step("main dialog: second radio (azx)");
+        Module1.CZentaNexDlg_OnFirstRadio(main);
+        Step("main dialog: first radio");
+        Module1.CZentaNexDlg_OnSecondRadio(main);
+        Step("main dialog: second radio");
         Module1.SendMessageW(*(int*)((byte*)main + 151016), 241u, 1u, 0);
-        Module1.azq(main);
-        Step("main dialog: config pin checked (azq)");
+        Module1.CZentaNexDlg_OnConfigPinClicked(main);
+        Step("main dialog: config pin checked");
         Module1.CWnd_EnableWindow((CWnd*)((byte*)main + 150984), 0);
         Step("main dialog: config pin disabled");
-        Module1.azh(main);
-        Step("main dialog: azh");
+        Module1.CZentaNexDlg_UpdateConfigPinState(main);
+        Step("main dialog: config pin state");
 
-        // The about box, ended by its OK button (azr).
+        // The about box, ended by its OK button (CAboutDlg_OnOK).
         CAboutDlg* about = Module1.AfxNew<CAboutDlg>(null);
         Module1.CWnd_Create((CWnd*)about, null, null, 0u, null, null, 0u, null);
-        Module1.azr(about);
-        Step("about box " + *(int*)((byte*)about + 32) + ": OK (azr)");
+        Module1.CAboutDlg_OnOK(about);
+        Step("about box " + *(int*)((byte*)about + 32) + ": OK");
         return 0;
     }
 }
