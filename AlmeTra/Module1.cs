@@ -11,38 +11,34 @@ internal partial class Module1
     internal static unsafe int CZentaNexDlg_SetPdoTableEntry(CZentaNexDlg* a, pdo_config_t* pConfig, byte u8PdoIdx, byte u8TblIdx, ushort u16Idx, byte u8SubIdx, byte u8BitSize)
     {
         int item;
-        pdo_config_t* ptr;
-        int startIndex;
-        int totalChildItems = 0;
-
-        startIndex = 0;
-
-        int u8PdoIdxValue = u8PdoIdx;
+        ushort* ptr;
+        int pdoIdx = 0;
+        int earlierEntries = 0;
 
         // With u8PdoIdx 0 no counts are read and the slot is u8TblIdx.
-        if (0 < u8PdoIdxValue)
+        if (0 < u8PdoIdx)
         {
-            ptr = (pdo_config_t*)((byte*)pConfig + 44);
+            ptr = pConfig->ObjsCnt;
             do
             {
-                ushort num = *(ushort*)ptr;
+                ushort num = *ptr;
                 // A zero count for any earlier PDO returns -1 with nothing written.
                 if (num == 0)
                 {
                     return -1;
                 }
 
-                totalChildItems = num + totalChildItems;
-                startIndex = startIndex + 1;
-                ptr = (pdo_config_t*)((byte*)ptr + 2);
+                earlierEntries = num + earlierEntries;
+                pdoIdx = pdoIdx + 1;
+                ptr = ptr + 1;
             }
-            while (startIndex < u8PdoIdxValue);
+            while (pdoIdx < u8PdoIdx);
         }
 
-        item = totalChildItems + u8TblIdx;
-        *(ushort*)((byte*)pConfig + item * 4 + 78) = u16Idx;
-        *(byte*)((byte*)pConfig + item * 4 + 77) = u8SubIdx;
-        *(byte*)((byte*)pConfig + item * 4 + 76) = u8BitSize;
+        item = earlierEntries + u8TblIdx;
+        *(ushort*)((byte*)(pConfig->Table + item) + 2) = u16Idx;
+        *((byte*)(pConfig->Table + item) + 1) = u8SubIdx;
+        *(byte*)(pConfig->Table + item) = u8BitSize;
 
         return 1;
     }
@@ -176,18 +172,15 @@ internal partial class Module1
     {
         if (*(int*)((byte*)a + 128) != 0)
         {
-            int prev;
-            int scrollCount, newState, pageSize, maxPos;
-
-            prev = *(int*)((byte*)a + 136);
+            int prev = *(int*)((byte*)a + 136);
+            int bytesPerRow, newTop, pageSize, maxPos;
 
             switch (nSBCode)
             {
             case 0: // line up
                 if (prev > 0)
                 {
-                    newState = *(int*)((byte*)a + 136) - *(int*)((byte*)a + 156);
-                    *(int*)((byte*)a + 136) = newState;
+                    *(int*)((byte*)a + 136) = prev - *(int*)((byte*)a + 156);
 
                     RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
                 }
@@ -195,13 +188,12 @@ internal partial class Module1
                 break;
 
             case 1: // line down
-                scrollCount = *(int*)((byte*)a + 156);
+                bytesPerRow = *(int*)((byte*)a + 156);
                 // Line down stops once a full page would pass the end: with length 1000, 16 per
                 // row and 10 rows, the top cannot go beyond 840.
-                if (prev < *(int*)((byte*)a + 132) - *(int*)((byte*)a + 160) * scrollCount)
+                if (prev < *(int*)((byte*)a + 132) - *(int*)((byte*)a + 160) * bytesPerRow)
                 {
-                    newState = scrollCount + prev;
-                    *(int*)((byte*)a + 136) = newState;
+                    *(int*)((byte*)a + 136) = bytesPerRow + prev;
 
                     RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
                 }
@@ -211,11 +203,10 @@ internal partial class Module1
             case 2: // move to prev page
                 if (prev > 0)
                 {
-                    newState = prev - *(int*)((byte*)a + 160) * *(int*)((byte*)a + 156);
-                    *(int*)((byte*)a + 136) = newState;
+                    newTop = prev - *(int*)((byte*)a + 160) * *(int*)((byte*)a + 156);
 
-                    *(int*)((byte*)a + 136) = newState >= 0
-                        ? *(int*)((byte*)a + 136)
+                    *(int*)((byte*)a + 136) = newTop >= 0
+                        ? newTop
                         : 0;
 
                     RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
@@ -229,12 +220,11 @@ internal partial class Module1
                 maxPos = *(int*)((byte*)a + 132) - pageSize;
                 if (prev < maxPos)
                 {
-                    newState = prev + pageSize;
-                    *(int*)((byte*)a + 136) = newState;
+                    newTop = prev + pageSize;
 
                     *(int*)((byte*)a + 136) =
-                        newState <= maxPos
-                            ? *(int*)((byte*)a + 136)
+                        newTop <= maxPos
+                            ? newTop
                             : maxPos;
 
                     RedrawWindow(*(int*)((byte*)a + 32), 0, 0, 261u);
@@ -262,8 +252,7 @@ internal partial class Module1
             // CHexEdit_OnKeyDown set 180 to 1 because they place the caret themselves.
             if (*(int*)((byte*)a + 180) == 0)
             {
-                newState = prev;
-                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + (*(int*)((byte*)a + 136) - newState);
+                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) + (*(int*)((byte*)a + 136) - prev);
             }
 
             CHexEdit_RepositionCaret(a, *(int*)((byte*)a + 140));
@@ -296,14 +285,14 @@ internal partial class Module1
         int ret = CWnd_Create((CWnd*)a, lpszClassName, lpszWindowName, dwStyle | 3145728u, rect, pParentWnd, nID, pContext);
         if (ret != 0)
         {
-            CFont* halfHeightFont = (CFont*)((byte*)a + 188);
-            if (halfHeightFont == null)
+            CFont* pFont = (CFont*)((byte*)a + 188);
+            if (pFont == null)
             {
                 font = null;
             }
             else
             {
-                font = *(int**)((byte*)halfHeightFont + 4);
+                font = *(int**)((byte*)pFont + 4);
             }
 
             // WM_SETFONT with the handle held by the CFont at 188, with the redraw flag set.
@@ -323,18 +312,18 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The arguments go to the fields out of parameter order: a to 164, h to 172, c to 168, w to
-    /// 176. 204 is set to 1 here and in CHexEdit_SetBytesPerRow whenever the layout settings
-    /// change.
+    /// The arguments go to the fields out of parameter order: address to 164, hex to 172, ascii to
+    /// 168, wideAddress to 176. 204 is set to 1 here and in CHexEdit_SetBytesPerRow whenever the
+    /// layout settings change.
     /// </summary>
-    internal static unsafe void CHexEdit_SetOptions(CHexEdit* e, int a, int h, int c, int w)
+    internal static unsafe void CHexEdit_SetOptions(CHexEdit* a, int address, int hex, int ascii, int wideAddress)
     {
-        *(int*)((byte*)e + 172) = h;
-        *(int*)((byte*)e + 168) = c;
-        *(int*)((byte*)e + 164) = a;
-        *(int*)((byte*)e + 176) = w;
+        *(int*)((byte*)a + 172) = hex;
+        *(int*)((byte*)a + 168) = ascii;
+        *(int*)((byte*)a + 164) = address;
+        *(int*)((byte*)a + 176) = wideAddress;
 
-        *(int*)((byte*)e + 204) = 1;
+        *(int*)((byte*)a + 204) = 1;
     }
 
     internal static unsafe void CHexEdit_SetBytesPerRow(CHexEdit* a, int bpr)
@@ -354,27 +343,27 @@ internal partial class Module1
     /// starts beyond the data length (132). The row check uses &lt;=, so one row below the last
     /// full row is still accepted.
     /// </summary>
-    internal static unsafe CPoint* CHexEdit_CalcPos(CHexEdit* a, CPoint* c, int x, int y)
+    internal static unsafe CPoint* CHexEdit_CalcPos(CHexEdit* a, CPoint* pCell, int x, int y)
     {
         y = y / *(int*)((byte*)a + 196);
         if (y >= 0 && y <= *(int*)((byte*)a + 160))
         {
-            int scrollCount, lineMargin;
-            int i = *(int*)((byte*)a + 156);
-            lineMargin = i * y;
+            int charWidth;
+            int bytesPerRow = *(int*)((byte*)a + 156);
+            int rowOffset = bytesPerRow * y;
 
-            if (lineMargin > *(int*)((byte*)a + 132))
+            if (rowOffset > *(int*)((byte*)a + 132))
             {
-                *(int*)c = -1;
-                *(int*)((byte*)c + 4) = -1;
+                pCell->x = -1;
+                pCell->y = -1;
 
-                return c;
+                return pCell;
             }
 
-            scrollCount = *(int*)((byte*)a + 200);
-            x = (scrollCount + x) / scrollCount;
+            charWidth = *(int*)((byte*)a + 200);
+            x = (charWidth + x) / charWidth;
 
-            int pageSize;
+            int columnStart;
 
             // The regions are tried left to right: address (164), hex (172), then text (168). The
             // first region whose right edge is not passed wins. The address column is 4 or 8
@@ -382,84 +371,82 @@ internal partial class Module1
             // row start in mode 0.
             if (*(int*)((byte*)a + 164) != 0)
             {
-                int unitCount;
+                int addressWidth;
 
                 if (*(int*)((byte*)a + 176) == 0)
                 {
-                    unitCount = 4;
+                    addressWidth = 4;
                 }
                 else
                 {
-                    unitCount = 8;
+                    addressWidth = 8;
                 }
 
-                if (x <= unitCount)
+                if (x <= addressWidth)
                 {
-                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 136) + lineMargin;
+                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 136) + rowOffset;
                     *(int*)((byte*)a + 144) = 0;
 
-                    *(int*)c = 0;
-                    *(int*)((byte*)c + 4) = y;
+                    pCell->x = 0;
+                    pCell->y = y;
 
-                    return c;
+                    return pCell;
                 }
             }
             if (*(int*)((byte*)a + 172) != 0)
             {
-                pageSize = *(int*)((byte*)a + 208) / scrollCount;
+                columnStart = *(int*)((byte*)a + 208) / charWidth;
 
                 // In the hex column each byte takes 3 characters, starting at pixel 208 / w. A
                 // column not on a multiple of 3 is moved back by one before the byte index is
                 // taken. The mode parses as ((x/3 + x) & 1) | 2, so it is always 2 or 3. Example:
                 // w 8, start 64 px gives 8, and a click at 100 px gives column 13, then 12, byte
                 // (12 - 8) / 3 = 1, mode (4 + 12) & 1 | 2 = 2.
-                if (x < i * 3 + pageSize)
+                if (x < bytesPerRow * 3 + columnStart)
                 {
                     if (x - x / 3 * 3 != 0)
                     {
                         x = x - 1;
                     }
 
-                    *(int*)((byte*)a + 140) = (x - pageSize) / 3 + *(int*)((byte*)a + 136) + lineMargin;
-                    CHexEdit.EDITMODE position = (CHexEdit.EDITMODE)(x / 3 + x & 1 | 2);
+                    *(int*)((byte*)a + 140) = (x - columnStart) / 3 + *(int*)((byte*)a + 136) + rowOffset;
+                    *(int*)((byte*)a + 144) = x / 3 + x & 1 | 2;
 
-                    *(int*)((byte*)a + 144) = (int)position;
+                    pCell->x = x;
+                    pCell->y = y;
 
-                    *(int*)c = x;
-                    *(int*)((byte*)c + 4) = y;
-
-                    return c;
+                    return pCell;
                 }
             }
             if (*(int*)((byte*)a + 168) != 0)
             {
                 // The text column starts at pixel 212 / w with one character per byte, so the byte
                 // is top - start + rowOffset + x.
-                pageSize = *(int*)((byte*)a + 212) / scrollCount;
+                columnStart = *(int*)((byte*)a + 212) / charWidth;
 
-                if (x <= pageSize + i)
+                if (x <= columnStart + bytesPerRow)
                 {
-                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 136) - pageSize + lineMargin + x;
+                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 136) - columnStart + rowOffset + x;
 
                     *(int*)((byte*)a + 144) = 1;
 
-                    *(int*)c = x;
-                    *(int*)((byte*)c + 4) = y;
+                    pCell->x = x;
+                    pCell->y = y;
 
-                    return c;
+                    return pCell;
                 }
             }
 
-            *(int*)c = -1;
-            *(int*)((byte*)c + 4) = -1;
+            pCell->x = -1;
+            pCell->y = -1;
 
-            return c;
+            return pCell;
         }
 
-        *(int*)c = -1;
-        *(int*)((byte*)c + 4) = -1;
+        pCell->x = -1;
+        pCell->y = -1;
 
-        return c;
+        return pCell;
     }
 
     /// <summary>
@@ -468,20 +455,20 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void CHexEdit_CreateAddressCaret(CHexEdit* a)
     {
-        int currentUnitDisplayCount;
+        int addressWidth;
 
         DestroyCaret();
 
         if (*(int*)((byte*)a + 176) == 0)
         {
-            currentUnitDisplayCount = 4;
+            addressWidth = 4;
         }
         else
         {
-            currentUnitDisplayCount = 8;
+            addressWidth = 8;
         }
 
-        CreateCaret(*(int*)((byte*)a + 32), 0, *(int*)((byte*)a + 200) * currentUnitDisplayCount, *(int*)((byte*)a + 196));
+        CreateCaret(*(int*)((byte*)a + 32), 0, *(int*)((byte*)a + 200) * addressWidth, *(int*)((byte*)a + 196));
     }
 
     /// <summary>
@@ -524,9 +511,9 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void CHexEdit_OnKeyDown(CHexEdit* a, uint nChar, uint nRepCnt, uint nFlags)
     {
-        int currentSelEnd;
+        int length;
         int keyState = GetKeyState(16) & int.MinValue;
-        int pageSize;
+        int bytesPerRow;
         int currentPos;
         int currentMode;
 
@@ -617,25 +604,25 @@ internal partial class Module1
 
                 if ((GetKeyState(17) & int.MinValue) != 0)
                 {
-                    currentSelEnd = *(int*)((byte*)a + 132);
-                    *(int*)((byte*)a + 140) = currentSelEnd - 1;
-                    pageSize = *(int*)((byte*)a + 156);
+                    length = *(int*)((byte*)a + 132);
+                    *(int*)((byte*)a + 140) = length - 1;
+                    bytesPerRow = *(int*)((byte*)a + 156);
 
                     // Ctrl+Shift+End scrolls so the last row is at the bottom, rounding to the
                     // nearest row. Length 1000, 16 per row, 10 rows: (8 + 1000) / 16 - 10 = 53
                     // rows.
-                    CHexEdit_OnVScroll(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
+                    CHexEdit_OnVScroll(a, 5u, (uint)((bytesPerRow / 2 + length) / bytesPerRow - *(int*)((byte*)a + 160)), null);
                     CHexEdit_Move(a, 0, 0);
                 }
                 else
                 {
-                    pageSize = *(int*)((byte*)a + 156);
-                    *(int*)((byte*)a + 140) = (*(int*)((byte*)a + 140) / pageSize + 1) * pageSize - 1;
-                    currentSelEnd = *(int*)((byte*)a + 132);
+                    bytesPerRow = *(int*)((byte*)a + 156);
+                    *(int*)((byte*)a + 140) = (*(int*)((byte*)a + 140) / bytesPerRow + 1) * bytesPerRow - 1;
+                    length = *(int*)((byte*)a + 132);
 
-                    if (*(int*)((byte*)a + 140) > currentSelEnd)
+                    if (*(int*)((byte*)a + 140) > length)
                     {
-                        *(int*)((byte*)a + 140) = currentSelEnd - 1;
+                        *(int*)((byte*)a + 140) = length - 1;
                     }
 
                     CHexEdit_Move(a, 0, 0);
@@ -651,8 +638,8 @@ internal partial class Module1
 
             if ((GetKeyState(17) & int.MinValue) != 0)
             {
-                currentSelEnd = *(int*)((byte*)a + 132);
-                *(int*)((byte*)a + 140) = currentSelEnd - 1;
+                length = *(int*)((byte*)a + 132);
+                *(int*)((byte*)a + 140) = length - 1;
 
                 if (*(int*)((byte*)a + 184) != 0)
                 {
@@ -660,22 +647,22 @@ internal partial class Module1
                 }
                 else
                 {
-                    pageSize = *(int*)((byte*)a + 156);
+                    bytesPerRow = *(int*)((byte*)a + 156);
 
-                    CHexEdit_OnVScroll(a, 5u, (uint)((pageSize / 2 + currentSelEnd) / pageSize - *(int*)((byte*)a + 160)), null);
+                    CHexEdit_OnVScroll(a, 5u, (uint)((bytesPerRow / 2 + length) / bytesPerRow - *(int*)((byte*)a + 160)), null);
                 }
 
                 CHexEdit_Move(a, 0, 0);
             }
             else
             {
-                pageSize = *(int*)((byte*)a + 156);
-                *(int*)((byte*)a + 140) = (*(int*)((byte*)a + 140) / pageSize + 1) * pageSize - 1;
-                currentSelEnd = *(int*)((byte*)a + 132);
+                bytesPerRow = *(int*)((byte*)a + 156);
+                *(int*)((byte*)a + 140) = (*(int*)((byte*)a + 140) / bytesPerRow + 1) * bytesPerRow - 1;
+                length = *(int*)((byte*)a + 132);
 
-                if (*(int*)((byte*)a + 140) > currentSelEnd)
+                if (*(int*)((byte*)a + 140) > length)
                 {
-                    *(int*)((byte*)a + 140) = currentSelEnd - 1;
+                    *(int*)((byte*)a + 140) = length - 1;
                 }
 
                 CHexEdit_Move(a, 0, 0);
@@ -698,8 +685,8 @@ internal partial class Module1
                 }
                 else
                 {
-                    pageSize = *(int*)((byte*)a + 156);
-                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / pageSize * pageSize;
+                    bytesPerRow = *(int*)((byte*)a + 156);
+                    *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / bytesPerRow * bytesPerRow;
 
                     CHexEdit_Move(a, 0, 0);
                 }
@@ -722,8 +709,8 @@ internal partial class Module1
             }
             else
             {
-                pageSize = *(int*)((byte*)a + 156);
-                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / pageSize * pageSize;
+                bytesPerRow = *(int*)((byte*)a + 156);
+                *(int*)((byte*)a + 140) = *(int*)((byte*)a + 140) / bytesPerRow * bytesPerRow;
 
                 CHexEdit_Move(a, 0, 0);
             }
@@ -925,11 +912,11 @@ internal partial class Module1
             *(int*)((byte*)a + 140) = 0;
         }
 
-        int bufferLastPosition2 = *(int*)((byte*)a + 140);
+        int position = *(int*)((byte*)a + 140);
 
-        if (bufferLastPosition2 >= *(int*)((byte*)a + 132))
+        if (position >= *(int*)((byte*)a + 132))
         {
-            *(int*)((byte*)a + 140) = bufferLastPosition2 - *(int*)((byte*)a + 156) * y - x;
+            *(int*)((byte*)a + 140) = position - *(int*)((byte*)a + 156) * y - x;
         }
 
         *(int*)((byte*)a + 180) = 1;
